@@ -1,0 +1,4 @@
+namespace SolreNo.UI
+{
+    public delegate void WValidate_EventHandler(object sender, WValidate_EventArgs e);
+}

@@ -1,0 +1,6 @@
+using System;
+
+namespace SolreNo.UI.Controls
+{
+    public delegate void ButtonPressedEventHandler(object sender, System.EventArgs e);
+}

@@ -1,0 +1,10 @@
+namespace SolreNo.UI.Controls
+{
+    internal enum ControlType
+    {
+        Edit,
+        Button,
+        Label,
+        PictureBox
+    }
+}

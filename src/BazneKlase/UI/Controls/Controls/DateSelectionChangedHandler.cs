@@ -1,0 +1,4 @@
+namespace SolreNo.UI.Controls
+{
+    public delegate void DateSelectionChangedHandler(object sender, WDateChanged_EventArgs e);
+}

@@ -1,0 +1,9 @@
+namespace SolreNo.UI.Controls
+{
+    public enum EditStyle
+    {
+        ReadOnly,
+        Selectable,
+        Editable
+    }
+}

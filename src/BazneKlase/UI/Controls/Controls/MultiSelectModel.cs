@@ -1,0 +1,8 @@
+namespace SolreNo.UI.Controls
+{
+    public enum MultiSelectModel
+    {
+        DataSet,
+        Sql
+    }
+}

@@ -1,0 +1,8 @@
+namespace SolreNo.UI.Controls
+{
+    public enum WEditBox_Style
+    {
+        Fixed3D,
+        Flat
+    }
+}

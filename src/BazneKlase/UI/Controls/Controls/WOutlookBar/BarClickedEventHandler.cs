@@ -1,0 +1,5 @@
+namespace SolreNo.UI.Controls.WOutlookBar
+{
+	public delegate void BarClickedEventHandler(object sender, BarClicked_EventArgs  e);
+
+}

@@ -1,0 +1,5 @@
+namespace SolreNo.UI.Controls.WOutlookBar
+{
+	public delegate void ItemClickedEventHandler (object sender, ItemClicked_EventArgs  e);
+
+}

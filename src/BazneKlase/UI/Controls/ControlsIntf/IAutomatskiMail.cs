@@ -1,0 +1,12 @@
+using CrystalDecisions.CrystalReports.Engine;
+
+namespace SolreNo.UI.Controls.WPrintButtonsVertical
+{
+    public interface IAutomatskiMail
+    {
+        ReportDocument DajReportDokument(string automatskiModelStampe, string naslovStampe);
+        bool ParametriAutomatskogMaila(out string subject, out string body, out string primalac, 
+            out string automatskiModelStampe, out string nazivFajla, out string naslovStampe);
+
+    }
+}

@@ -1,0 +1,4 @@
+namespace SolreNo.UI.Stampa
+{
+    public delegate void EpOnBeforeExportExcelEventHandler(EpOnBeforeExportExcelEventArgs e);
+}
