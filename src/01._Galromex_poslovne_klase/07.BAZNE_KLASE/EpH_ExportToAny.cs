@@ -1,12 +1,8 @@
 using BazneKlase;
-using BazneKlase.ControlsAssist;
-using BazneKlase.EpH_PrintingHandler;
 using BazneKlase.EpUtil;
 using BibliotekaKlasa;
-using BibliotekaKlasa.EpH_GridPrinter;
 using C1.C1Excel;
 using EpControls;
-using Europos.PoslovneKlase;
 using Europos.Windows.Controls;
 using Europos.Windows.Controls.GalromexDialogs;
 using SolreNo.UI;

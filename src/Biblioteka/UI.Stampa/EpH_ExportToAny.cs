@@ -12,10 +12,9 @@ using BibliotekaKlasa;
 
 using C1.C1Excel;
 
-using Europos.Graphics;
 using Europos.Windows.Controls.HubieDialogs;
 
-using EpH_C1_Helper;
+using EpH_StylesUNI = SolreNo.UI.Stampa.EpH_C1_Helper.EpH_StylesUNI;
 
 using DataTable = System.Data.DataTable;
 using DataSet = System.Data.DataSet;
@@ -113,7 +112,7 @@ namespace SolreNo.UI.Stampa
                                     {
                                         var EPH_KOMENTAR = ((IEpDGV_ColumnHeaderCell)col.HeaderCell).EpKomentarKolone;
 
-                                        if (!EpH_IsNullOrWhiteSpace(EPH_KOMENTAR))
+                                        if (!EpExtendedMethodes.EpH_IsNullOrWhiteSpace(EPH_KOMENTAR))
                                         {
                                             int countLines = EPH_KOMENTAR.Split(new[] { "\r\n", "\r", "\n" }, StringSplitOptions.None).Count();
                                             sheet.Comments.Add(headRowIndex, columnIndex, col.HeaderText, EPH_KOMENTAR, true);
@@ -202,32 +201,32 @@ namespace SolreNo.UI.Stampa
                                                 switch (aggregationItem.DATA_TYPE)
                                                 {
                                                     case EpAggregationDataType.TYPEDATE:
-                                                        var date = AspToDateTime(dataRow.Cells[aggregationItem.INDEX].FormattedValue);
+                                                        var date = AspExt.AspToDateTime(dataRow.Cells[aggregationItem.INDEX].FormattedValue);
                                                         cellDataFormatted = date.Date.Year < 1900 ? "" : date.Date.ToString("dd.MM.yyyy");
                                                         aggregationStyle.Format = EpH_StylesUNI.ST_BOLD_TEXT_CENTER.Format;
                                                         aggregationStyle.AlignHorz = EpH_StylesUNI.ST_BOLD_TEXT_CENTER.AlignHorz;
                                                         break;
 
                                                     case EpAggregationDataType.TYPEDECIMAL:
-                                                        cellDataFormatted = AspToDecimal(dataRow.Cells[aggregationItem.INDEX].FormattedValue);
+                                                        cellDataFormatted = AspExt.AspToDecimal(dataRow.Cells[aggregationItem.INDEX].FormattedValue);
                                                         aggregationStyle.Format = EpH_StylesUNI.ST_BOLD_DECIMAL.Format;
                                                         aggregationStyle.AlignHorz = EpH_StylesUNI.ST_BOLD_DECIMAL.AlignHorz;
                                                         break;
 
                                                     case EpAggregationDataType.TYPEINT16:
-                                                        cellDataFormatted = AspToInt16(dataRow.Cells[aggregationItem.INDEX].FormattedValue);
+                                                        cellDataFormatted = AspExt.AspToInt16(dataRow.Cells[aggregationItem.INDEX].FormattedValue);
                                                         aggregationStyle.Format = EpH_StylesUNI.ST_BOLD_N.Format;
                                                         aggregationStyle.AlignHorz = EpH_StylesUNI.ST_BOLD_N.AlignHorz;
                                                         break;
 
                                                     case EpAggregationDataType.TYPEINT32:
-                                                        cellDataFormatted = AspToInt32(dataRow.Cells[aggregationItem.INDEX].FormattedValue);
+                                                        cellDataFormatted = AspExt.AspToInt32(dataRow.Cells[aggregationItem.INDEX].FormattedValue);
                                                         aggregationStyle.Format = EpH_StylesUNI.ST_BOLD_N.Format;
                                                         aggregationStyle.AlignHorz = EpH_StylesUNI.ST_BOLD_N.AlignHorz;
                                                         break;
 
                                                     case EpAggregationDataType.TYPEINT64:
-                                                        cellDataFormatted = AspToInt64(dataRow.Cells[aggregationItem.INDEX].FormattedValue);
+                                                        cellDataFormatted = AspExt.AspToInt64(dataRow.Cells[aggregationItem.INDEX].FormattedValue);
                                                         aggregationStyle.Format = EpH_StylesUNI.ST_BOLD_N.Format;
                                                         aggregationStyle.AlignHorz = EpH_StylesUNI.ST_BOLD_N.AlignHorz;
                                                         break;
@@ -283,7 +282,7 @@ namespace SolreNo.UI.Stampa
                                                     break;
 
                                                 case EpDataTypes.TYPEDECIMAL:
-                                                    cellData = AspToDecimal(dataRow.Cells[dataCell.OwningColumn.Name].FormattedValue);
+                                                    cellData = AspExt.AspToDecimal(dataRow.Cells[dataCell.OwningColumn.Name].FormattedValue);
                                                     var regularStyle = EpH_StylesUNI.ST_REGULAR_DECIMAL.Clone();
                                                     regularStyle.Format = dataCell.OwningColumn.DefaultCellStyle.Format;
 
@@ -296,7 +295,7 @@ namespace SolreNo.UI.Stampa
                                         }
                                         else if (dataCell.OwningColumn.DefaultCellStyle.Tag is List<Color> && dataCell.ValueType == typeof(Boolean))
                                         {
-                                            var _boolean = AspToBoolean(dataRow.Cells[dataCell.OwningColumn.Name].FormattedValue);
+                                            var _boolean = AspExt.AspToBoolean(dataRow.Cells[dataCell.OwningColumn.Name].FormattedValue);
                                             var c = dataCell.OwningColumn.DefaultCellStyle.Tag as List<Color>;
                                             var _col = c[_boolean ? 1 : 0];
                                             cellData = _boolean ? BULLET_MARK : "";
@@ -331,7 +330,7 @@ namespace SolreNo.UI.Stampa
                                                     {
                                                         if (dataCell.FormattedValueType == typeof(string))
                                                         {
-                                                            if (EpH_IsNullOrWhiteSpace(dataRow.Cells[dataCell.OwningColumn.Name].FormattedValue.ToString()))
+                                                            if (EpExtendedMethodes.EpH_IsNullOrWhiteSpace(dataRow.Cells[dataCell.OwningColumn.Name].FormattedValue.ToString()))
                                                             {
                                                                 cellData = "";
                                                             }
@@ -356,13 +355,13 @@ namespace SolreNo.UI.Stampa
                                                     {
                                                         if (dataCell.FormattedValueType == typeof(string))
                                                         {
-                                                            if (EpH_IsNullOrWhiteSpace(dataRow.Cells[dataCell.OwningColumn.Name].FormattedValue.ToString()))
+                                                            if (EpExtendedMethodes.EpH_IsNullOrWhiteSpace(dataRow.Cells[dataCell.OwningColumn.Name].FormattedValue.ToString()))
                                                             {
                                                                 cellData = "";
                                                             }
                                                             else
                                                             {
-                                                                var value = AspToInt32(dataRow.Cells[dataCell.OwningColumn.Name].FormattedValue);
+                                                                var value = AspExt.AspToInt32(dataRow.Cells[dataCell.OwningColumn.Name].FormattedValue);
                                                                 if (value == 0)
                                                                 {
                                                                     cellData = bfMojCaption("350");
@@ -404,7 +403,7 @@ namespace SolreNo.UI.Stampa
                                     }
                                     else if (dataCell.ValueType == typeof(DateTime))
                                     {
-                                        var date = AspToDateTime(dataRow.Cells[dataCell.OwningColumn.Name].FormattedValue);
+                                        var date = AspExt.AspToDateTime(dataRow.Cells[dataCell.OwningColumn.Name].FormattedValue);
                                         cellData = date.Date.Year < 1900 ? "" : date.Date.ToString("dd.MM.yyyy");
 
                                         sheet[rowIndex, columnIndex].Style = (!isONE ? EpH_StylesUNI.ST_REGULAR_DATE : EpH_StylesUNI.ST_BOLD_DATE);
@@ -418,7 +417,7 @@ namespace SolreNo.UI.Stampa
                                         {
                                             if (dataCell.FormattedValueType == typeof(string))
                                             {
-                                                if (EpH_IsNullOrWhiteSpace(dataRow.Cells[dataCell.OwningColumn.Name].FormattedValue.ToString()))
+                                                if (EpExtendedMethodes.EpH_IsNullOrWhiteSpace(dataRow.Cells[dataCell.OwningColumn.Name].FormattedValue.ToString()))
                                                 {
                                                     cellData = "";
                                                 }

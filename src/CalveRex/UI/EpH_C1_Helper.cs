@@ -1,17 +1,11 @@
 using C1.C1Excel;
-using EpControls.Dialog;
-using Europos.System;
-using Excel = Microsoft.Office.Interop.Excel;
 using System;
 using System.IO.Compression;
 using System.Net.Mail;
 using System.Drawing;
 using System.Windows.Forms;
-using Microsoft.Office.Interop.Outlook;
-using DocumentFormat.OpenXml.Packaging;
 using Europos.QR;
 using Europos.Excel;
-using Europos.BibliotekaKlasa;
 using EpControls;
 using System.Runtime.Serialization.Formatters.Binary;
 using Color = System.Drawing.Color;

@@ -252,29 +252,29 @@ namespace SolreNo.UI.Stampa
                                                     {
                                                         case EpDataTypes.EpTextCenter:
                                                             exValue = exRow.Cells[exCell.OwningColumn.Name].FormattedValue;
-                                                            exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = (exIsBOLD == false) ? EpH_ExportToAny.EpH_C1_Helper.EpH_StylesUNI.ST_REGULAR_TEXT_CENTER : EpH_ExportToAny.EpH_C1_Helper.EpH_StylesUNI.ST_BOLD_TEXT_CENTER;
+                                                            exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = (exIsBOLD == false) ? EpH_C1_Helper.EpH_StylesUNI.ST_REGULAR_TEXT_CENTER : EpH_C1_Helper.EpH_StylesUNI.ST_BOLD_TEXT_CENTER;
                                                             break;
                                                         case EpDataTypes.EpDate:
                                                             exValue = exRow.Cells[exCell.OwningColumn.Name].FormattedValue;
-                                                            exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = (exIsBOLD == false) ? EpH_ExportToAny.EpH_C1_Helper.EpH_StylesUNI.ST_REGULAR_DATE : EpH_ExportToAny.EpH_C1_Helper.EpH_StylesUNI.ST_BOLD_DATE;
+                                                            exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = (exIsBOLD == false) ? EpH_C1_Helper.EpH_StylesUNI.ST_REGULAR_DATE : EpH_C1_Helper.EpH_StylesUNI.ST_BOLD_DATE;
                                                             break;
                                                         case EpDataTypes.EpDateTime:
                                                             exValue = exRow.Cells[exCell.OwningColumn.Name].FormattedValue;
-                                                            exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = (exIsBOLD == false) ? EpH_ExportToAny.EpH_C1_Helper.EpH_StylesUNI.ST_REGULAR_DATETIME : EpH_ExportToAny.EpH_C1_Helper.EpH_StylesUNI.ST_BOLD_DATETIME;
+                                                            exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = (exIsBOLD == false) ? EpH_C1_Helper.EpH_StylesUNI.ST_REGULAR_DATETIME : EpH_C1_Helper.EpH_StylesUNI.ST_BOLD_DATETIME;
                                                             break;
                                                         case EpDataTypes.EpBoolCenter:
                                                             exValue = exRow.Cells[exCell.OwningColumn.Name].FormattedValue;
-                                                            XLStyle exStyle_1 = EpH_ExportToAny.EpH_C1_Helper.EpH_StylesUNI.ST_REGULAR_TEXT_CENTER.Clone();
+                                                            XLStyle exStyle_1 = EpH_C1_Helper.EpH_StylesUNI.ST_REGULAR_TEXT_CENTER.Clone();
                                                             exStyle_1.AlignHorz = XLAlignHorzEnum.Center;
-                                                            XLStyle exStyle_2 = EpH_ExportToAny.EpH_C1_Helper.EpH_StylesUNI.ST_BOLD_TEXT_CENTER.Clone();
+                                                            XLStyle exStyle_2 = EpH_C1_Helper.EpH_StylesUNI.ST_BOLD_TEXT_CENTER.Clone();
                                                             exStyle_2.AlignHorz = XLAlignHorzEnum.Center;
                                                             exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = (exIsBOLD == false) ? exStyle_1 : exStyle_2;
                                                             break;
                                                         case EpDataTypes.EpDecimal:
                                                             exValue = AspExt.AspToDecimal(exRow.Cells[exCell.OwningColumn.Name].FormattedValue);
-                                                            XLStyle exStyle_3 = EpH_ExportToAny.EpH_C1_Helper.EpH_StylesUNI.ST_REGULAR_DECIMAL.Clone();
+                                                            XLStyle exStyle_3 = EpH_C1_Helper.EpH_StylesUNI.ST_REGULAR_DECIMAL.Clone();
                                                             exStyle_3.Format = exCell.OwningColumn.DefaultCellStyle.Format;
-                                                            XLStyle exStyle_4 = EpH_ExportToAny.EpH_C1_Helper.EpH_StylesUNI.ST_BOLD_DECIMAL.Clone();
+                                                            XLStyle exStyle_4 = EpH_C1_Helper.EpH_StylesUNI.ST_BOLD_DECIMAL.Clone();
                                                             exStyle_4.Format = exCell.OwningColumn.DefaultCellStyle.Format;
                                                             exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = (exIsBOLD == false) ? exStyle_3 : exStyle_4;
                                                             break;
@@ -367,7 +367,7 @@ namespace SolreNo.UI.Stampa
                                                             {
                                                             }
 
-                                                            exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = (exIsBOLD == false) ? EpH_ExportToAny.EpH_C1_Helper.EpH_StylesUNI.ST_REGULAR_N : EpH_ExportToAny.EpH_C1_Helper.EpH_StylesUNI.ST_BOLD_N;
+                                                            exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = (exIsBOLD == false) ? EpH_C1_Helper.EpH_StylesUNI.ST_REGULAR_N : EpH_C1_Helper.EpH_StylesUNI.ST_BOLD_N;
                                                             xExcelCellStyle = exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style.Clone();
                                                             xExcelCellStyle.Format = exCell.OwningColumn.DefaultCellStyle.Format;
                                                             exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = xExcelCellStyle;
@@ -392,7 +392,7 @@ namespace SolreNo.UI.Stampa
                                                             catch
                                                             {
                                                             }
-                                                            exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = (exIsBOLD == false) ? EpH_ExportToAny.EpH_C1_Helper.EpH_StylesUNI.ST_REGULAR_N : EpH_ExportToAny.EpH_C1_Helper.EpH_StylesUNI.ST_BOLD_N;
+                                                            exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = (exIsBOLD == false) ? EpH_C1_Helper.EpH_StylesUNI.ST_REGULAR_N : EpH_C1_Helper.EpH_StylesUNI.ST_BOLD_N;
                                                             xExcelCellStyle = exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style.Clone();
                                                             xExcelCellStyle.Format = exCell.OwningColumn.DefaultCellStyle.Format;
                                                             exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = xExcelCellStyle;
@@ -426,7 +426,7 @@ namespace SolreNo.UI.Stampa
                                                             {
                                                             }
 
-                                                            exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = (exIsBOLD == false) ? EpH_ExportToAny.EpH_C1_Helper.EpH_StylesUNI.ST_REGULAR_TEXT_CENTER : EpH_ExportToAny.EpH_C1_Helper.EpH_StylesUNI.ST_BOLD_TEXT_CENTER;
+                                                            exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = (exIsBOLD == false) ? EpH_C1_Helper.EpH_StylesUNI.ST_REGULAR_TEXT_CENTER : EpH_C1_Helper.EpH_StylesUNI.ST_BOLD_TEXT_CENTER;
                                                             xExcelCellStyle = exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style.Clone();
                                                             xExcelCellStyle.Format = exCell.OwningColumn.DefaultCellStyle.Format;
                                                             exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = xExcelCellStyle;
@@ -440,23 +440,23 @@ namespace SolreNo.UI.Stampa
                                             else if (exCell.ValueType == typeof(Int16))
                                             {
                                                 exValue = AspExt.AspToInt16(exRow.Cells[exCell.OwningColumn.Name].FormattedValue);
-                                                exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = (exIsBOLD == false) ? EpH_ExportToAny.EpH_C1_Helper.EpH_StylesUNI.ST_REGULAR_N : EpH_ExportToAny.EpH_C1_Helper.EpH_StylesUNI.ST_BOLD_N;
+                                                exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = (exIsBOLD == false) ? EpH_C1_Helper.EpH_StylesUNI.ST_REGULAR_N : EpH_C1_Helper.EpH_StylesUNI.ST_BOLD_N;
                                             }
                                             else if (exCell.ValueType == typeof(Int32))
                                             {
                                                 exValue = AspExt.AspToInt32(exRow.Cells[exCell.OwningColumn.Name].FormattedValue);
-                                                exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = (exIsBOLD == false) ? EpH_ExportToAny.EpH_C1_Helper.EpH_StylesUNI.ST_REGULAR_N : EpH_ExportToAny.EpH_C1_Helper.EpH_StylesUNI.ST_BOLD_N;
+                                                exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = (exIsBOLD == false) ? EpH_C1_Helper.EpH_StylesUNI.ST_REGULAR_N : EpH_C1_Helper.EpH_StylesUNI.ST_BOLD_N;
                                             }
                                             else if (exCell.ValueType == typeof(Int64))
                                             {
                                                 exValue = AspExt.AspToInt64(exRow.Cells[exCell.OwningColumn.Name].FormattedValue);
-                                                exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = (exIsBOLD == false) ? EpH_ExportToAny.EpH_C1_Helper.EpH_StylesUNI.ST_REGULAR_N : EpH_ExportToAny.EpH_C1_Helper.EpH_StylesUNI.ST_BOLD_N;
+                                                exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = (exIsBOLD == false) ? EpH_C1_Helper.EpH_StylesUNI.ST_REGULAR_N : EpH_C1_Helper.EpH_StylesUNI.ST_BOLD_N;
                                             }
                                             else if (exCell.ValueType == typeof(DateTime))
                                             {
                                                 exTempDate = AspExt.AspToDateTime(exRow.Cells[exCell.OwningColumn.Name].FormattedValue);
                                                 exValue = (exTempDate.Date.Year < 1900) ? "" : exTempDate.Date.ToString("dd.MM.yyyy");
-                                                exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = (exIsBOLD == false) ? EpH_ExportToAny.EpH_C1_Helper.EpH_StylesUNI.ST_REGULAR_DATE : EpH_ExportToAny.EpH_C1_Helper.EpH_StylesUNI.ST_BOLD_DATE;
+                                                exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = (exIsBOLD == false) ? EpH_C1_Helper.EpH_StylesUNI.ST_REGULAR_DATE : EpH_C1_Helper.EpH_StylesUNI.ST_BOLD_DATE;
                                             }
                                             else if (exCell.ValueType == typeof(Decimal))
                                             {
@@ -478,7 +478,7 @@ namespace SolreNo.UI.Stampa
                                                 catch
                                                 {
                                                 }
-                                                exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = (exIsBOLD == false) ? EpH_ExportToAny.EpH_C1_Helper.EpH_StylesUNI.ST_REGULAR_DECIMAL : EpH_ExportToAny.EpH_C1_Helper.EpH_StylesUNI.ST_BOLD_DECIMAL;
+                                                exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = (exIsBOLD == false) ? EpH_C1_Helper.EpH_StylesUNI.ST_REGULAR_DECIMAL : EpH_C1_Helper.EpH_StylesUNI.ST_BOLD_DECIMAL;
                                             }
                                             else if (exCell.ValueType == typeof(Boolean))
                                             {
@@ -506,11 +506,11 @@ namespace SolreNo.UI.Stampa
                                                     exValue = exCurrentImage;
                                                 }
                                                 catch { }
-                                                exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = EpH_ExportToAny.EpH_C1_Helper.EpH_StylesUNI.ST_CHECK_MARK;
+                                                exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = EpH_C1_Helper.EpH_StylesUNI.ST_CHECK_MARK;
                                             }
                                             else
                                             {
-                                                exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = (exIsBOLD == false) ? EpH_ExportToAny.EpH_C1_Helper.EpH_StylesUNI.ST_REGULAR_T : EpH_ExportToAny.EpH_C1_Helper.EpH_StylesUNI.ST_BOLD_T;
+                                                exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = (exIsBOLD == false) ? EpH_C1_Helper.EpH_StylesUNI.ST_REGULAR_T : EpH_C1_Helper.EpH_StylesUNI.ST_BOLD_T;
                                             }
 
                                             if (exIsBOLD)
@@ -591,8 +591,8 @@ namespace SolreNo.UI.Stampa
                                                         if (exDGV_Column_EpH_PrikaziMe.DefaultCellStyle.Tag is EpH_ExportToAnyTagState)
                                                         {
                                                             exTotalValue = AspExt.AspToDecimal(exEpH_InitExportTotalEventArgs.EpH_DGV.Rows[0].Cells[exDGV_Column_EpH_PrikaziMe.Index].FormattedValue);
-                                                            EpH_ExportToAny.EpH_C1_Helper.EpH_StylesUNI.ST_TOTAL_D.BackColor = Color.LightYellow;
-                                                            exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = EpH_ExportToAny.EpH_C1_Helper.EpH_StylesUNI.ST_TOTAL_D;
+                                                            EpH_C1_Helper.EpH_StylesUNI.ST_TOTAL_D.BackColor = Color.LightYellow;
+                                                            exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = EpH_C1_Helper.EpH_StylesUNI.ST_TOTAL_D;
                                                             exTotalValue = AspExt.AspToDecimal(exEpH_InitExportTotalEventArgs.EpH_DGV.Rows[0].Cells[exDGV_Column_EpH_PrikaziMe.Index].FormattedValue);
                                                             try
                                                             {
@@ -611,8 +611,8 @@ namespace SolreNo.UI.Stampa
                                                             catch
                                                             {
                                                             }
-                                                            EpH_ExportToAny.EpH_C1_Helper.EpH_StylesUNI.ST_TOTAL_D.BackColor = Color.LightYellow;
-                                                            exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = EpH_ExportToAny.EpH_C1_Helper.EpH_StylesUNI.ST_TOTAL_D;
+                                                            EpH_C1_Helper.EpH_StylesUNI.ST_TOTAL_D.BackColor = Color.LightYellow;
+                                                            exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = EpH_C1_Helper.EpH_StylesUNI.ST_TOTAL_D;
 
                                                             xExcelCellStyle = exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style.Clone();
                                                             xExcelCellStyle.Format = exDGV_Column_EpH_PrikaziMe.DefaultCellStyle.Format;
@@ -623,42 +623,42 @@ namespace SolreNo.UI.Stampa
                                                             if (exDGV_Column_EpH_PrikaziMe.ValueType == typeof(Int16))
                                                             {
                                                                 exTotalValue = AspExt.AspToInt16(exEpH_InitExportTotalEventArgs.EpH_DGV.Rows[0].Cells[exDGV_Column_EpH_PrikaziMe.Index].FormattedValue);
-                                                                exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = EpH_ExportToAny.EpH_C1_Helper.EpH_StylesUNI.ST_TOTAL_N;
+                                                                exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = EpH_C1_Helper.EpH_StylesUNI.ST_TOTAL_N;
                                                             }
                                                             else if (exDGV_Column_EpH_PrikaziMe.ValueType == typeof(Int32))
                                                             {
                                                                 exTotalValue = AspExt.AspToInt32(exEpH_InitExportTotalEventArgs.EpH_DGV.Rows[0].Cells[exDGV_Column_EpH_PrikaziMe.Index].FormattedValue);
-                                                                exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = EpH_ExportToAny.EpH_C1_Helper.EpH_StylesUNI.ST_TOTAL_N;
+                                                                exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = EpH_C1_Helper.EpH_StylesUNI.ST_TOTAL_N;
                                                             }
                                                             else if (exDGV_Column_EpH_PrikaziMe.ValueType == typeof(Int64))
                                                             {
                                                                 exTotalValue = AspExt.AspToInt64(exEpH_InitExportTotalEventArgs.EpH_DGV.Rows[0].Cells[exDGV_Column_EpH_PrikaziMe.Index].FormattedValue);
-                                                                exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = EpH_ExportToAny.EpH_C1_Helper.EpH_StylesUNI.ST_TOTAL_N;
+                                                                exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = EpH_C1_Helper.EpH_StylesUNI.ST_TOTAL_N;
                                                             }
                                                             else if (exDGV_Column_EpH_PrikaziMe.ValueType == typeof(Decimal))
                                                             {
                                                                 exTotalValue = AspExt.AspToDecimal(exEpH_InitExportTotalEventArgs.EpH_DGV.Rows[0].Cells[exDGV_Column_EpH_PrikaziMe.Index].FormattedValue);
-                                                                exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = EpH_ExportToAny.EpH_C1_Helper.EpH_StylesUNI.ST_TOTAL_D;
+                                                                exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = EpH_C1_Helper.EpH_StylesUNI.ST_TOTAL_D;
                                                             }
                                                             else if (exDGV_Column_EpH_PrikaziMe.ValueType == typeof(Boolean))
                                                             {
                                                                 exTotalValue = "";
-                                                                exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = EpH_ExportToAny.EpH_C1_Helper.EpH_StylesUNI.ST_TOTAL;
+                                                                exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = EpH_C1_Helper.EpH_StylesUNI.ST_TOTAL;
                                                             }
                                                             else if (exDGV_Column_EpH_PrikaziMe.ValueType == typeof(DateTime))
                                                             {
                                                                 exTotalValue = "";
-                                                                exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = EpH_ExportToAny.EpH_C1_Helper.EpH_StylesUNI.ST_TOTAL;
+                                                                exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = EpH_C1_Helper.EpH_StylesUNI.ST_TOTAL;
                                                             }
                                                             else if (exDGV_Column_EpH_PrikaziMe.ValueType == typeof(TimeSpan))
                                                             {
                                                                 exTotalValue = "";
-                                                                exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = EpH_ExportToAny.EpH_C1_Helper.EpH_StylesUNI.ST_TOTAL;
+                                                                exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = EpH_C1_Helper.EpH_StylesUNI.ST_TOTAL;
                                                             }
 
                                                             else
                                                             {
-                                                                exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = EpH_ExportToAny.EpH_C1_Helper.EpH_StylesUNI.ST_TOTAL;
+                                                                exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = EpH_C1_Helper.EpH_StylesUNI.ST_TOTAL;
                                                             }
                                                         }
                                                         exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Value = exTotalValue;
@@ -671,9 +671,9 @@ namespace SolreNo.UI.Stampa
                                                         foreach (EpH_ExcelRange_Data xRange in exEpH_InitExportTotalEventArgs.EpH_RANGE_DATA)
                                                         {
                                                             exRange = new XLCellRange(intCurrentLastRow, intCurrentLastRow, xRange.ROW_FROM, xRange.ROW_TO);
-                                                            EpH_ExportToAny.EpH_C1_Helper.EpH_StylesUNI.ST_TOTAL.Format = "";
-                                                            EpH_ExportToAny.EpH_C1_Helper.EpH_StylesUNI.ST_TOTAL.AlignHorz = XLAlignHorzEnum.Left;
-                                                            exRange.Style = EpH_ExportToAny.EpH_C1_Helper.EpH_StylesUNI.ST_TOTAL;
+                                                            EpH_C1_Helper.EpH_StylesUNI.ST_TOTAL.Format = "";
+                                                            EpH_C1_Helper.EpH_StylesUNI.ST_TOTAL.AlignHorz = XLAlignHorzEnum.Left;
+                                                            exRange.Style = EpH_C1_Helper.EpH_StylesUNI.ST_TOTAL;
                                                             exCurrentShhet.MergedCells.Add(exRange);
                                                             exCurrentShhet[intCurrentLastRow, xRange.ROW_FROM].Value = xRange.RANGE_TEXT;
                                                         }
@@ -681,9 +681,9 @@ namespace SolreNo.UI.Stampa
                                                     else
                                                     {
                                                         exRange = new XLCellRange(intCurrentLastRow, intCurrentLastRow, 0, 0);
-                                                        EpH_ExportToAny.EpH_C1_Helper.EpH_StylesUNI.ST_TOTAL.Format = "";
-                                                        EpH_ExportToAny.EpH_C1_Helper.EpH_StylesUNI.ST_TOTAL.AlignHorz = XLAlignHorzEnum.Left;
-                                                        exRange.Style = EpH_ExportToAny.EpH_C1_Helper.EpH_StylesUNI.ST_TOTAL;
+                                                        EpH_C1_Helper.EpH_StylesUNI.ST_TOTAL.Format = "";
+                                                        EpH_C1_Helper.EpH_StylesUNI.ST_TOTAL.AlignHorz = XLAlignHorzEnum.Left;
+                                                        exRange.Style = EpH_C1_Helper.EpH_StylesUNI.ST_TOTAL;
                                                         exCurrentShhet.MergedCells.Add(exRange);
                                                         exCurrentShhet[intCurrentLastRow, 0].Value = "Total :";
                                                     }

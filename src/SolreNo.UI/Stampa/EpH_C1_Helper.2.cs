@@ -1083,7 +1083,7 @@ namespace SolreNo.UI.Stampa
                 }
                 finally
                 {
-                    EpH_C1_Helper.OnEpH_C1_StopExport(new object(), new EpH_C1_Helper.EpH_C1_StopExportEventArgs());
+                    EpH_ExportToExcel.OnEpH_C1_StopExport(new object(), new EpH_C1_Helper.EpH_C1_StopExportEventArgs());
                 }
                 return flag;
             }

@@ -4,8 +4,6 @@ using C1.C1Excel;
 using EpControls;
 using Europos.Windows.Controls;
 using Europos.Windows.Controls.HubieDialogs;
-using SolreNo.BL;
-using SolreNo.BL.BH;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -382,7 +380,7 @@ namespace SolreNo.UI.Stampa
                             if (PorukaDlg.PrikaziDialogPitanjeDaNe(BazneFunkcije.dajTextPoruke("6915")) == DialogResult.Yes)
                                 Process.Start(saveFileDialog.FileName);
                             else
-                                EpUtil.EpMessageBox.Show(BazneFunkcije.dajTextPoruke("4"), BazneFunkcije.dajTextPoruke("4389"), true, EpUtil.EpMessageBoxType.Info, EpUtil.EpMessageBoxIcon.Asterix);
+                                BazneKlase.EpUtil.EpMessageBox.Show(BazneFunkcije.dajTextPoruke("4"), BazneFunkcije.dajTextPoruke("4389"), true, BazneKlase.EpUtil.EpMessageBoxType.Info, BazneKlase.EpUtil.EpMessageBoxIcon.Asterix);
                         }
                     }
                     finally

@@ -4,12 +4,9 @@ using System.Data;
 using System.Drawing.Imaging;
 
 using System.Windows.Forms;
-using Excel = Microsoft.Office.Interop.Excel;
 using System.Linq;
 using BibliotekaKlasa;
 using C1.C1Excel;
-using C1.Win.C1Editor;
-using Excel2 = Microsoft.Office.Interop.Excel;
 using Europos.QR;
 
 

@@ -7,7 +7,7 @@ namespace SolreNo.UI.Stampa
     {
         #region EpH_PdfExports
 
-        public class EpH_PdfExports : BibliotekaKlasa.IEpH_ExportEventHelper
+        public partial class EpH_PdfExports : BibliotekaKlasa.IEpH_ExportEventHelper
         {
             #region Events
 
@@ -106,11 +106,6 @@ namespace SolreNo.UI.Stampa
 
             #region Variables
 
-            BibliotekaKlasa.EpH_ExportType eXPORT_TYPE;
-
-            string epH_ExportMethodName;
-            System.Windows.Forms.DataGridView dGV;
-            string uSER_DEFINED_EXPORT_PATH;
             #endregion Variables
 
             #region Pdf Export
@@ -175,7 +170,7 @@ namespace SolreNo.UI.Stampa
                     {
                         var layoutHelper = new LayoutHelper(document, PdfSharp.Drawing.XUnit.FromCentimeter(2.5), PdfSharp.Drawing.XUnit.FromCentimeter(27.2));
                         PdfSharp.Drawing.XUnit x = PdfSharp.Drawing.XUnit.FromCentimeter(2.5);
-                        PdfSharp.Drawing.XFont font = new PdfSharp.Drawing.XFont("Consolas", 10, PdfSharp.Drawing.XFontStyle.Regular);
+                        PdfSharp.Drawing.XFont font = new PdfSharp.Drawing.XFont("Consolas", 10, PdfSharp.Drawing.XFontStyleEx.Regular);
                         System.Drawing.Size proba = System.Windows.Forms.TextRenderer.MeasureText(PosRacunZurnalLinije[0], new System.Drawing.Font("Consolas", 10f, System.Drawing.FontStyle.Regular));
 
                         int broj_Linija = PosRacunZurnalLinije.Count();

@@ -17,7 +17,6 @@ using C1.C1Excel;
 using Albeno.Windows.Controls;
 using Albeno.Windows.Controls.GalromexDialogs;
 using CrystalDecisions.Windows.Forms;
-using Albeno.QR;
 
 namespace SolreNo.UI.Stampa
 {

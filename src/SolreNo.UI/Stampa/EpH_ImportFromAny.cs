@@ -12,18 +12,11 @@ using BibliotekaKlasa;
 using Bas = BazneKlase.BazneFunkcije;
 
 using BibKla = BibliotekaKlasa.EpExtendedMethodes;
-using BibDB = BibliotekaKlasa.EpDataBaseExtendedMethodes;
-using BibOrg = BibliotekaKlasa.EpOrganizacijaExtendedMethodes;
 
-using Eror = Europos.Windows.Controls.EpErorOcurence_GUI;
-using Warn = Europos.Windows.Controls.EpWarn_GUI;
-using Info = Europos.Windows.Controls.EpInfo_GUI;
 
 using System.ComponentModel;
 
-using Europos.Windows.Controls.Calendar;
 
-using Europos.System.Portal;
 
 
 namespace SolreNo.UI.Stampa

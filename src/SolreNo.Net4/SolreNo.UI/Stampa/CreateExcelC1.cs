@@ -2,7 +2,6 @@ using System;
 using BazneKlase;
 using System.Windows.Forms;
 using C1.C1Excel;
-using BazneKlase.XML;
 using System.Diagnostics;
 using BibliotekaKlasa.Kolekcije;
 using Europos.Windows.Controls.HubieDialogs;

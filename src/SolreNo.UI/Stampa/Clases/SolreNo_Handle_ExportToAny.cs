@@ -14,12 +14,10 @@ using C1.C1Excel;
 using System.Diagnostics;
 using BazneKlase;
 using CrystalDecisions.Windows.Forms;
-using Microsoft.Win32;
 using System.Drawing.Printing;
 using PdfSharp.Pdf;
 using Europos.Windows.Controls.HubieDialogs;
 using Europos.Windows.Controls;
-using EpControls.UserKontrole.NoviIzvestaji;
 using BazneKlase.EpUtil;
 
 namespace SolreNo.UI.Stampa

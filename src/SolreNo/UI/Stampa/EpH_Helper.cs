@@ -26,7 +26,7 @@ namespace SolreNo.UI.Stampa
                 try
                 {
                     EpH_C1_StartExportEventArgs startExportArgs = new EpH_C1_StartExportEventArgs(null, null, "", "", new List<string>(), new List<EpH_ExcelColumnsData>(), null, null, null);
-                    EpH_C1_Helper.OnEpH_C1_StartExport(new object(), startExportArgs);
+                    EpH_ExportToExcel.OnEpH_C1_StartExport(new object(), startExportArgs);
                     DataView dataView = null;
                     if (startExportArgs.DT == null)
                     {
@@ -306,7 +306,7 @@ namespace SolreNo.UI.Stampa
                 }
                 finally
                 {
-                    EpH_C1_Helper.OnEpH_C1_StopExport(new object(), new EpH_C1_Helper.EpH_C1_StopExportEventArgs());
+                    EpH_ExportToExcel.OnEpH_C1_StopExport(new object(), new EpH_C1_Helper.EpH_C1_StopExportEventArgs());
                 }
                 return result;
             }

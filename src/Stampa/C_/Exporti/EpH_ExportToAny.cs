@@ -7,17 +7,14 @@ using System.Linq;
 using System.Windows.Forms;
 
 using C1.C1Excel;
-using C1.Win.C1Editor;
 
 using CrystalDecisions.CrystalReports.Engine;
 
 using Albeno.Windows.Controls;
-using Albeno.Windows.Controls.Crystal;
 using Albeno.Windows.Controls.GalromexDialogs;
-using Albeno.Windows.Forms;
 using Application = System.Windows.Forms.Application;
 using BazneKlase;
-using EpH_C1_Helper;
+using EpH_StylesUNI = SolreNo.UI.Stampa.EpH_C1_Helper.EpH_StylesUNI;
 using BibliotekaKlasa;
 
 using Point = System.Drawing.Point;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using PrivateCollections;
 using BazneKlase;
 using System.Windows.Forms;
 using Europos.Windows.Controls.HubieDialogs;
@@ -8,21 +7,18 @@ using System.Data;
 using C1.Win.C1Input;
 using System.Drawing;
 using BibliotekaKlasa;
-using SolreNo.Kontroleri;
-using PDFVIEW;
 using System.Diagnostics;
 using C1.C1Excel;
 
 namespace SolreNo.UI.Stampa {
   public static partial class EpH_C1_Helper {
-    [Serializable]
-    public static class EpH_ExportToExcel {
+    public static partial class EpH_ExportToExcel {
 
       public static bool EpH_AnalitickiPrikazRezultataTargeta() {
         bool retVal = false;
         try {
           EpH_C1_StartExportEventArgs epH_ex_eventargs = new EpH_C1_StartExportEventArgs(null, null, "", "", new List<string>(), new List<EpH_ExcelColumnsData>(), null, null, null);
-          EpH_C1_Helper.OnEpH_C1_StartExport(new object(), epH_ex_eventargs);
+          EpH_ExportToExcel.OnEpH_C1_StartExport(new object(), epH_ex_eventargs);
           DataView DV = null;
           if (epH_ex_eventargs.DT == null) {
             PorukaDlg.PrikaziGresku(GetTekstPoruke(5719));
@@ -233,7 +229,7 @@ namespace SolreNo.UI.Stampa {
                 Process.Start(xlSfd.FileName);
               }
               else {
-                BazneKlase.EpUtil.EpMessageBox.Show(BazneFunkcije.dajTextPoruke("4"), BazneFunkcije.dajTextPoruke("4389"), true, EpUtil.EpMessageBoxType.YesNo, EpUtil.EpMessageBoxIcon.Question);
+                BazneKlase.EpUtil.EpMessageBox.Show(BazneFunkcije.dajTextPoruke("4"), BazneFunkcije.dajTextPoruke("4389"), true, BazneKlase.EpUtil.EpMessageBoxType.YesNo, BazneKlase.EpUtil.EpMessageBoxIcon.Question);
               }
             }
           }
@@ -247,7 +243,7 @@ namespace SolreNo.UI.Stampa {
           PorukaDlg.PrikaziGresku(ex.Message);
         }
         finally {
-          EpH_C1_Helper.OnEpH_C1_StopExport(new object(), new EpH_C1_StopExportEventArgs());
+          EpH_ExportToExcel.OnEpH_C1_StopExport(new object(), new EpH_C1_StopExportEventArgs());
         }
         return retVal;
       }

@@ -10,9 +10,6 @@ using System.Reflection;
 using BazneKlase;
 using System.Linq;
 using BibliotekaKlasa;
-using EpControls.Domen.ClassDTO.Filters;
-using EpControls.Domen.ClassEF.BazneKlase;
-using EpControls.Domen.ClassEF.Reports;
 
 namespace SolreNo.UI.Stampa
 {
@@ -103,7 +100,7 @@ namespace SolreNo.UI.Stampa
             return isContinue;
         }
 
-        private static bool IsContinue(DataColumn cl, string columnName)
+        private static bool IsContinue(this DataColumn cl, string columnName)
         {
             bool isContinue = true;
 
@@ -149,7 +146,7 @@ namespace SolreNo.UI.Stampa
 
 
 
-        private static bool IsStartsWith(DataColumn cl, string columnName)
+        private static bool IsStartsWith(this DataColumn cl, string columnName)
         {
             bool isContinue = true;
 

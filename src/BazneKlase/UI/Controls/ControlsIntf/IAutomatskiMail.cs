@@ -1,6 +1,6 @@
 using CrystalDecisions.CrystalReports.Engine;
 
-namespace SolreNo.UI.Controls.WPrintButtonsVertical
+namespace SolreNo.UI.Stampa
 {
     public interface IAutomatskiMail
     {

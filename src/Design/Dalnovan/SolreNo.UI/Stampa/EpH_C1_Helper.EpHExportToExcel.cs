@@ -8,7 +8,6 @@ using BazneKlase;
 using BazneKlase.EpUtil;
 using BibliotekaKlasa;
 using C1.C1Excel;
-using C1.Win.C1Editor;
 using Europos.Windows.Controls.HubieDialogs;
 
 namespace SolreNo.UI.Stampa

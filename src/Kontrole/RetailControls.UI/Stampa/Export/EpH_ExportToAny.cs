@@ -63,7 +63,7 @@ namespace SolreNo.UI.Stampa
 
                     if (eh_args.EpH_DGV != null)
                     {
-                        List<BibliotekaKlasa.EpH_DGV_Columns_Data> EpH_COLUMNS_DATA = eh_args.EpH_COLUMNS_DATA.EpH_DeepClone();
+                        List<BibliotekaKlasa.EpH_DGV_Columns_Data> EpH_COLUMNS_DATA = BibliotekaKlasa.EpExtendedMethodes.EpH_DeepClone(eh_args.EpH_COLUMNS_DATA);
                         string file_full_name = "";
 
 

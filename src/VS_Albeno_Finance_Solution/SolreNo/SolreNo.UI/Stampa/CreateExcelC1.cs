@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using BibliotekaKlasa.Kolekcije;
-using BibliotekaKlasa.Enumi;
 using System.Windows.Forms;
 using System.Windows.Forms.VisualStyles;
 using C1.C1Excel;

@@ -7,13 +7,9 @@ using BazneKlase;
 using Europos.Windows.Controls.HubieDialogs;
 using BazneKlase.EpUtil;
 using BibliotekaKlasa;
-using Europos.Windows.Controls.HubieDialogs.ProgressBar;
 using System.Runtime.InteropServices;
 using System.Data.Common;
 using C1.C1Excel;
-using Europos.Windows.Controls.HubieUtil;
-using SolreNo.UI.Stampa.EpH_Labele;
-using System.Windows.Threading;
 using System.Data;
 
 namespace SolreNo.UI.Stampa

@@ -5,7 +5,6 @@ using System.Drawing.Imaging;
 using System.Linq;
 using System.Windows.Forms;
 
-using Excel = Microsoft.Office.Interop.Excel;
 
 using C1.C1Excel;
 using C1.Win.C1Input;

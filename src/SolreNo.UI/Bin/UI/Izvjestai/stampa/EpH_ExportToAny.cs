@@ -3,14 +3,12 @@ using BibliotekaKlasa;
 using C1.C1Excel;
 using Europos.QR;
 using Europos.Windows.Controls.HubieDialogs;
-using Europos.Windows.Forms;
 using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
-using UI.Util;
 
 namespace SolreNo.UI.Stampa {
     using EpH_StylesUNI = EpH_C1_Helper.EpH_StylesUNI;
@@ -248,7 +246,7 @@ namespace SolreNo.UI.Stampa {
                                                         int maxHeight = 20;
                                                         int neededWidth = 0;
                                                         int neededHeight = 0;
-                                                        itm = EpH_GraphicsUtil.EpH_LoadAndResizeImage(itm, maxWidth, maxHeight, out neededWidth, out neededHeight);
+                                                        itm = EpH_GraphicsUtil.EpH_LoadAndResizeImage(itm, maxWidth, maxHeight, ref neededWidth, ref neededHeight);
                                                         o = itm;
                                                     } catch { }
                                                 }
@@ -364,7 +362,7 @@ namespace SolreNo.UI.Stampa {
                                                 int maxHeight = 20;
                                                 int neededWidth = 0;
                                                 int neededHeight = 0;
-                                                img = EpH_GraphicsUtil.EpH_LoadAndResizeImage(img, maxWidth, maxHeight, out neededWidth, out neededHeight);
+                                                img = EpH_GraphicsUtil.EpH_LoadAndResizeImage(img, maxWidth, maxHeight, ref neededWidth, ref neededHeight);
                                                 o = img;
                                             } catch { }
                                             s[rowCounter, colCount].Style = EpH_StylesUNI.ST_CHECK_MARK;
@@ -679,7 +677,7 @@ namespace SolreNo.UI.Stampa {
                                         if (PorukaDlg.PrikaziDialogPitanjeDaNe(BazneFunkcije.dajTextPoruke("6915")) == DialogResult.Yes) {
                                             System.Diagnostics.Process.Start(saveFileDialog.FileName);
                                         } else {
-                                            EpUtil.EpMessageBox.Show(BazneFunkcije.dajTextPoruke("4"), BazneFunkcije.dajTextPoruke("4389"));
+                                            BazneKlase.EpUtil.EpMessageBox.Show(BazneFunkcije.dajTextPoruke("4"), BazneFunkcije.dajTextPoruke("4389"));
                                         }
                                     }
                                 }

@@ -6,12 +6,10 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using BazneKlase;
-using BazneKlase.Exceptions;
 using BibliotekaKlasa;
 using C1.C1Excel;
 using Europos.Windows.Controls.HubieDialogs;
 using static BibliotekaKlasa.EpExtendedMethodes;
-using Europos.Framework;
 using BazneKlase.EpUtil;
 
 namespace SolreNo.UI.Stampa

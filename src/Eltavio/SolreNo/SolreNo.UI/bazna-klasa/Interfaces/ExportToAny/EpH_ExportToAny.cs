@@ -501,6 +501,9 @@ namespace SolreNo.UI.Stampa
 
             string uSER_DEFINED_EXPORT_PATH = "";
 
+            private EpH_StopExportEventHandler fl;
+            private EpH_StartExportEventHandler fm;
+            private EpH_InitExportTotalEventHandler fn;
         }
 
     }

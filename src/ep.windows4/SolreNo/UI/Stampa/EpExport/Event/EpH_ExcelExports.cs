@@ -3,7 +3,7 @@ using BazneKlase.EpUtil;
 using BibliotekaKlasa;
 using C1.C1Excel;
 using Albeno.Windows.Controls.GalromexDialogs;
-using EpH_C1_Helper;
+using EpH_StylesUNI = SolreNo.UI.Stampa.EpH_C1_Helper.EpH_StylesUNI;
 using System;
 using System.Collections.Generic;
 using System.Data;

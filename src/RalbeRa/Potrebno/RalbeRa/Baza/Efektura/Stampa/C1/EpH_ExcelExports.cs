@@ -9,14 +9,14 @@ using System.Data;
 using BazneKlase;
 using BazneKlase.EpUtil;
 using BibliotekaKlasa;
-using EpH_C1_Helper;
+using EpH_StylesUNI = SolreNo.UI.Stampa.EpH_C1_Helper.EpH_StylesUNI;
 using Albeno.Windows.Controls.HubieDialogs;
 
 namespace SolreNo.UI.Stampa
 {
     public partial class EpH_ExportToAny
     {
-        public class EpH_ExcelExports : IEpH_ExportEventHelper
+        public partial class EpH_ExcelExports : IEpH_ExportEventHelper
         {
             public bool EpH_ExportExcel_UNI_DGV_MDC()
             {

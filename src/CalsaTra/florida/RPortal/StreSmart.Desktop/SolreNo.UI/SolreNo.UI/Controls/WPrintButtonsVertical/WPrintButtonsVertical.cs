@@ -10,9 +10,7 @@ using CrystalDecisions.Windows.Forms;
 using CrystalDecisions.Shared;
 using CrystalDecisions.CrystalReports.Engine;
 using Europos.Windows.Controls.HubieDialogs;
-using C1.Win.C1Excel;
 using PdfSharp;
-using Outlook = Microsoft.Office.Interop.Outlook;
 
 
 
