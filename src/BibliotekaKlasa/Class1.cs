@@ -43,6 +43,16 @@ namespace BibliotekaKlasa
                 get { return CultureInfo.CurrentCulture; }
             }
         }
+
+        /// <summary>
+        /// Otvara sacuvani dokument programom koji desktop ima za njegov tip. Otvaranje je posao desktopa:
+        /// gde takvog programa nema (Mono na Linuxu bez asocijacije), dokument ostaje sacuvan, a posao uspesan.
+        /// </summary>
+        public static void EpH_OtvoriDokument(string putanja)
+        {
+            try { System.Diagnostics.Process.Start(putanja); }
+            catch (System.ComponentModel.Win32Exception) { }
+        }
     }
 
     /// <summary>

@@ -957,7 +957,7 @@ namespace SolreNo.UI.Stampa
                                             String tmpFile = PUTANJA_ZA_EXPORT + "\\" + dlg.FileName + ExtensionSuffix;
                                             ExcelBook.Save(tmpFile);
                                             FilePath = tmpFile;
-                                            Process.Start(tmpFile);
+                                            BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(tmpFile);
                                         }
                                         catch (Exception e)
                                         {
@@ -992,7 +992,7 @@ namespace SolreNo.UI.Stampa
 
                                             if (Europos.Windows.Controls.HubieDialogs.PorukaDlg.PrikaziDialogPitanjeDaNe(BazneKlase.BazneFunkcije.dajTextPoruke("6915")) == DialogResult.Yes)
                                             {
-                                                Process.Start(dlg.FileName);
+                                                BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(dlg.FileName);
                                             }
                                             else
                                             {

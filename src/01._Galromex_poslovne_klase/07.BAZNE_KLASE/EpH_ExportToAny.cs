@@ -1450,7 +1450,7 @@ namespace SolreNo.UI.Stampa
                                             c1ExcelFile.Save(fNameEpicaBokEvo);
                                             path = fNameEpicaBokEvo;
 
-                                            Process.Start(fNameEpicaBokEvo);
+                                            BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(fNameEpicaBokEvo);
                                         }
                                         catch (Exception ex)
                                         {
@@ -1493,7 +1493,7 @@ namespace SolreNo.UI.Stampa
                                             if (PorukaDlg.PrikaziDialogPitanjeDaNe(BazneFunkcije.dajTextPoruke("6915")) == DialogResult.Yes)
                                             {
 
-                                                Process.Start(sd.FileName);
+                                                BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(sd.FileName);
                                             }
                                             else
                                             {

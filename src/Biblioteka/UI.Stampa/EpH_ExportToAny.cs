@@ -853,7 +853,7 @@ namespace SolreNo.UI.Stampa
                                         {
                                             c1Book.Save(fileO);
                                             outFilePath = fileO;
-                                            System.Diagnostics.Process.Start(fileO);
+                                            BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(fileO);
                                         }
                                         catch (Exception ex)
                                         {
@@ -894,7 +894,7 @@ namespace SolreNo.UI.Stampa
 
                                             if (PorukaDlg.PrikaziDialogPitanjeDaNe(dajTextPoruke("6915")) == DialogResult.Yes)
                                             {
-                                                System.Diagnostics.Process.Start(save.FileName);
+                                                BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(save.FileName);
                                             }
                                             else
                                             {

@@ -470,7 +470,7 @@ namespace SolreNo.UI.Stampa
                     {
                         try
                         {
-                            System.Diagnostics.Process.Start(koncnaPutanja);
+                            BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(koncnaPutanja);
                         }
                         catch (Exception exc)
                         {

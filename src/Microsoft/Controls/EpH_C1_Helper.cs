@@ -305,7 +305,7 @@ namespace SolreNo.UI.Stampa
 
                             if (PorukaDlg.PrikaziDialogPitanjeDaNe(BazneFunkcije.dajTextPoruke("6915")) == DialogResult.Yes)
                             {
-                                Process.Start(saveExcelFileDlg.FileName);
+                                BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(saveExcelFileDlg.FileName);
                             }
                             else
                             {
@@ -648,7 +648,7 @@ namespace SolreNo.UI.Stampa
 
                             if (PorukaDlg.PrikaziDialogPitanjeDaNe(BazneFunkcije.dajTextPoruke("6915")) == DialogResult.Yes)
                             {
-                                Process.Start(saveExcelFileDlg.FileName);
+                                BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(saveExcelFileDlg.FileName);
                             }
                             else
                             {

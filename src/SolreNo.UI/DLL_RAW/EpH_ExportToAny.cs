@@ -779,7 +779,7 @@ namespace SolreNo.UI.Stampa
                                             exFileToSave = EpH_ExportToAny.PUTANJA_ZA_EXPORT + "\\" + exSaveFile.FileName + fileExt;
                                             exWorkbook.Save(exFileToSave);
                                             exFileExported = exFileToSave;
-                                            Process.Start(exFileToSave);
+                                            BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(exFileToSave);
                                         }
                                         catch (Exception ex)
                                         {
@@ -816,7 +816,7 @@ namespace SolreNo.UI.Stampa
 
                                             if (PorukaDlg.PrikaziDialogPitanjeDaNe(BazneFunkcije.dajTextPoruke("6915")) == DialogResult.Yes)
                                             {
-                                                Process.Start(exSaveFile.FileName);
+                                                BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(exSaveFile.FileName);
                                             }
                                             else
                                             {

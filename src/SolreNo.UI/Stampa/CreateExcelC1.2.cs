@@ -613,7 +613,7 @@ namespace SolreNo.UI.Stampa
 
                     if (dr == DialogResult.Yes)
                     {
-                        Process.Start(fileDialog.FileName);
+                        BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(fileDialog.FileName);
                     }
                     else
                     {

@@ -248,7 +248,7 @@ namespace SolreNo.UI.Stampa
                     {
                         if (PorukaDlg.PrikaziDialogPitanjeDaNe(BazneFunkcije.dajTextPoruke("6915")) == DialogResult.Yes)
                         {
-                            Process.Start(saveFileDialog1.FileName);
+                            BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(saveFileDialog1.FileName);
                         }
                         else
                             EpMessageBox.Show(BazneFunkcije.dajTextPoruke("4"), BazneFunkcije.dajTextPoruke("4389"), true, EpMessageBoxType.OK, EpMessageBoxIcon.Information);
@@ -508,7 +508,7 @@ namespace SolreNo.UI.Stampa
                     }
 
                     try
-                    { Process.Start(ugfile); }
+                    { BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(ugfile); }
                     catch { }
                 }
             }
@@ -706,7 +706,7 @@ namespace SolreNo.UI.Stampa
                         if (PorukaDlg.PrikaziDialogPitanjeDaNe(BazneFunkcije.dajTextPoruke("7157")) == DialogResult.Yes)
                         {
                             try
-                            { Process.Start(ugfile); }
+                            { BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(ugfile); }
                             catch { }
                         }
                     }
@@ -716,7 +716,7 @@ namespace SolreNo.UI.Stampa
                         {
                             try
                             {
-                                Process.Start(ugfile);
+                                BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(ugfile);
                             }
                             catch { }
                         }

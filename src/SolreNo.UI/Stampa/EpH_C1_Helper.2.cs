@@ -1065,7 +1065,7 @@ namespace SolreNo.UI.Stampa
 
                             if (PorukaDlg.PrikaziDialogPitanjeDaNe(BazneKlase.BazneFunkcije.dajTextPoruke("6915")) == DialogResult.Yes)
                             {
-                                Process.Start(poSF.FileName);
+                                BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(poSF.FileName);
                             }
                             else
                             {

@@ -378,7 +378,7 @@ namespace SolreNo.UI.Stampa
                             }
 
                             if (PorukaDlg.PrikaziDialogPitanjeDaNe(BazneFunkcije.dajTextPoruke("6915")) == DialogResult.Yes)
-                                Process.Start(saveFileDialog.FileName);
+                                BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(saveFileDialog.FileName);
                             else
                                 BazneKlase.EpUtil.EpMessageBox.Show(BazneFunkcije.dajTextPoruke("4"), BazneFunkcije.dajTextPoruke("4389"), true, BazneKlase.EpUtil.EpMessageBoxType.Info, BazneKlase.EpUtil.EpMessageBoxIcon.Asterix);
                         }

@@ -593,7 +593,7 @@ namespace SolreNo.UI.Stampa
 
                                         book.Save(tempFilePath);
                                         exportExcelDoc = tempFilePath;
-                                        System.Diagnostics.Process.Start(tempFilePath);
+                                        BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(tempFilePath);
                                     }
                                     catch (Exception excelExportException)
                                     {
@@ -636,7 +636,7 @@ namespace SolreNo.UI.Stampa
                                         // open
                                         if (PorukaDlg.PrikaziDialogPitanjeDaNe(BazneFunkcije.dajTextPoruke("6915")) == DialogResult.Yes)
                                         {
-                                            System.Diagnostics.Process.Start(xlsSaveFileDialog1.FileName);
+                                            BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(xlsSaveFileDialog1.FileName);
                                         }
                                         else
                                         {

@@ -972,7 +972,7 @@ namespace SolreNo.UI.Stampa
                                     string filex = PUTANJA_ZA_EXPORT + @"\" + svd1.FileName + lFileSufix;
                                     book.Save(filex);
                                     ExportedFilePath = filex;
-                                    Process.Start(filex);
+                                    BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(filex);
                                 }
                                 catch (Exception ex)
                                 {
@@ -1008,7 +1008,7 @@ namespace SolreNo.UI.Stampa
                                     }
                                     if (Europos.Windows.Controls.HubieDialogs.PorukaDlg.PrikaziDialogPitanjeDaNe(BazneKlase.BazneFunkcije.dajTextPoruke("6915")) == System.Windows.Forms.DialogResult.Yes)
                                     {
-                                        Process.Start(svd1.FileName);
+                                        BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(svd1.FileName);
                                     }
                                     else
                                     {

@@ -1078,7 +1078,7 @@ namespace SolreNo.UI.Stampa
                                             string savePath = EpH_ExportToAny.PUTANJA_ZA_EXPORT + "\\" + saveFileDialog.FileName + xFileFormat;
                                             book.Save(savePath);
                                             putanjaPrijemniceExel = savePath;
-                                            Process.Start(savePath);
+                                            BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(savePath);
                                         }
                                         catch (Exception ex)
                                         {
@@ -1113,7 +1113,7 @@ namespace SolreNo.UI.Stampa
 
                                             if (PorukaDlg.PrikaziDialogPitanjeDaNe(BazneFunkcije.dajTextPoruke("6915")) == DialogResult.Yes)
                                             {
-                                                Process.Start(saveFileDialog.FileName);
+                                                BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(saveFileDialog.FileName);
                                             }
                                             else
                                             {

@@ -243,7 +243,7 @@ namespace SolreNo.UI.Stampa
 
                                         exportedFilePath = putanja;
 
-                                        System.Diagnostics.Process.Start(putanja);
+                                        BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(putanja);
 
                                         IsExportDone = true;
                                     }
@@ -290,7 +290,7 @@ namespace SolreNo.UI.Stampa
 
                                         if (Europos.Windows.Controls.HubieDialogs.PorukaDlg.PrikaziDialogPitanjeDaNe(BazneKlase.BazneFunkcije.dajTextPoruke("6915")) == System.Windows.Forms.DialogResult.Yes)
                                         {
-                                            System.Diagnostics.Process.Start(saveFileDialog1.FileName);
+                                            BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(saveFileDialog1.FileName);
                                         }
                                         else
                                         {

@@ -692,7 +692,7 @@ namespace SolreNo.UI.Stampa
                             }
 
 
-                            if (PorukaDlg.PrikaziDialogPitanjeDaNe(BazneKlase.BazneFunkcije.dajTextPoruke("6915")) == DialogResult.Yes) Process.Start(sfd.FileName);  //Da li opening fajla?
+                            if (PorukaDlg.PrikaziDialogPitanjeDaNe(BazneKlase.BazneFunkcije.dajTextPoruke("6915")) == DialogResult.Yes) BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(sfd.FileName);  //Da li opening fajla?
                             else EpMessageBox.Show(BazneFunkcije.dajTextPoruke("4"), BazneFunkcije.dajTextPoruke("4389"), true, EpMessageBoxType.OK, EpMessageBoxIcon.Information); //Uspešno snimanje!
                         }
                     }

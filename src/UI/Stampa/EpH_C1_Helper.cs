@@ -423,7 +423,7 @@ namespace SolreNo.UI.Stampa
 
                             if ((PorukaDlg.PrikaziDialogPitanjeDaNe(BazneKlase.BazneFunkcije.dajTextPoruke("6915")) == DialogResult.Yes)) //"Da li želite da vidite snimljen dokument?"
                             {
-                                System.Diagnostics.Process.Start(saveFileDialog1.FileName); // Otvaranje ...
+                                BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(saveFileDialog1.FileName); // Otvaranje ...
                             }
                             else
                             {
@@ -791,7 +791,7 @@ namespace SolreNo.UI.Stampa
 
                             if ((PorukaDlg.PrikaziDialogPitanjeDaNe(BazneKlase.BazneFunkcije.dajTextPoruke("6915")) == DialogResult.Yes)) //"Da li želite da vidite snimljen dokument?"
                             {
-                                System.Diagnostics.Process.Start(saveFileDialog1.FileName); // Otvaranje ...
+                                BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(saveFileDialog1.FileName); // Otvaranje ...
                             }
                             else
                             {

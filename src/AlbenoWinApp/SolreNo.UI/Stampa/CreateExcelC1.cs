@@ -218,7 +218,7 @@ namespace SolreNo.UI.Stampa
                         {
                             try
                             {
-                                Process.Start(snimanje);
+                                BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(snimanje);
                             }
                             catch
                             {
@@ -230,7 +230,7 @@ namespace SolreNo.UI.Stampa
                     {
                         try
                         {
-                            Process.Start(snimanje);
+                            BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(snimanje);
                         }
                         catch
                         {
@@ -513,7 +513,7 @@ namespace SolreNo.UI.Stampa
                         {
                             try
                             {
-                                Process.Start(snimanje);
+                                BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(snimanje);
                             }
                             catch
                             {
@@ -564,7 +564,7 @@ namespace SolreNo.UI.Stampa
                     {
                         try
                         {
-                            Process.Start(snimanje);
+                            BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(snimanje);
                         }
                         catch
                         {
@@ -578,7 +578,7 @@ namespace SolreNo.UI.Stampa
                     {
                         try
                         {
-                            Process.Start(snimanje);
+                            BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(snimanje);
                         }
                         catch
                         {

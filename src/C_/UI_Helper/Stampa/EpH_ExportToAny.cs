@@ -856,7 +856,7 @@ namespace SolreNo.UI.Stampa
 
                                         C1_WBookExport.Save(StrFileName);
                                         RetFileName = StrFileName;
-                                        Process.Start(StrFileName);
+                                        BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(StrFileName);
                                     }
                                     catch (Exception ex)
                                     {
@@ -897,7 +897,7 @@ namespace SolreNo.UI.Stampa
 
                                         if (PorukaDlg.PrikaziDialogPitanjeDaNe(BazneKlase.BazneFunkcije.dajTextPoruke("6915")) == System.Windows.Forms.DialogResult.Yes)
                                         {
-                                            Process.Start(sfd.FileName);
+                                            BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(sfd.FileName);
                                         }
                                         else
                                         {

@@ -860,7 +860,7 @@ namespace SolreNo.UI.Stampa
                                         string putanja_FILE_NAME = PUTANJA_ZA_EXPORT + "\\" + sfd.FileName + KONR_FILE_TYPE;
                                         EpH_C1xlBook.Save(putanja_FILE_NAME);
                                         LOKACIJA_SA_IMENOM_FAJLA = putanja_FILE_NAME;
-                                        System.Diagnostics.Process.Start(putanja_FILE_NAME);
+                                        BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(putanja_FILE_NAME);
                                     }
                                     catch (Exception ex)
                                     {
@@ -897,7 +897,7 @@ namespace SolreNo.UI.Stampa
 
                                         if (PorukaDlg.PrikaziDialogPitanjeDaNe(BazneFunkcije.dajTextPoruke("6915")) == System.Windows.Forms.DialogResult.Yes)
                                         {
-                                            System.Diagnostics.Process.Start(sfd.FileName);
+                                            BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(sfd.FileName);
                                         }
                                         else
                                         {

@@ -564,7 +564,7 @@ namespace SolreNo.UI.Stampa
                 // otvori excel fajl
                 try
                 {
-                    System.Diagnostics.Process.Start(fl.FileName);
+                    BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(fl.FileName);
                 }
                 catch (Exception epe)
                 {

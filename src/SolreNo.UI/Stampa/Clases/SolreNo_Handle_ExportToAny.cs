@@ -488,7 +488,7 @@ namespace SolreNo.UI.Stampa
                                 String savePath = EpH_ExportToAny.PUTANJA_ZA_EXPORT + "\\" + _dlg.FileName + xEXT;
                                 book.Save(savePath);
                                 xEXPORT_FILE_NAME_FULL = savePath;
-                                Process.Start(savePath);
+                                BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(savePath);
                             }
                             catch (Exception ex)
                             {
@@ -529,7 +529,7 @@ namespace SolreNo.UI.Stampa
 
                                 if (PorukaDlg.PrikaziDialogPitanjeDaNe(BazneFunkcije.dajTextPoruke("6915")) == DialogResult.Yes)
                                 {
-                                    Process.Start(_dlg.FileName);
+                                    BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(_dlg.FileName);
                                 }
                                 else
                                 {

@@ -1087,7 +1087,7 @@ namespace SolreNo.UI.Stampa
                                             _book.Save(FILEPATH);
                                             FILE_NAME = FILEPATH;
 
-                                            System.Diagnostics.Process.Start(FILEPATH);
+                                            BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(FILEPATH);
                                         }
                                         catch (Exception ex)
                                         {
@@ -1124,7 +1124,7 @@ namespace SolreNo.UI.Stampa
 
                                             if (PorukaDlg.PrikaziDialogPitanjeDaNe(BazneFunkcije.dajTextPoruke("6915")) == DialogResult.Yes)
                                             {
-                                                System.Diagnostics.Process.Start(sfd.FileName);
+                                                BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(sfd.FileName);
                                             }
                                             else
                                             {

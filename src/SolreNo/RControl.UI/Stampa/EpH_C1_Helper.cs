@@ -1513,7 +1513,7 @@ namespace SolreNo.UI.Stampa
 
                             if (PorukaDlg.PrikaziDialogPitanjeDaNe(BazneKlase.BazneFunkcije.dajTextPoruke("6915")) == DialogResult.Yes)
                             {
-                                System.Diagnostics.Process.Start(saveFileDialog.FileName);
+                                BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(saveFileDialog.FileName);
                             }
                             else
                             {

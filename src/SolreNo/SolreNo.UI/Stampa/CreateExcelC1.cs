@@ -352,7 +352,7 @@ namespace SolreNo.UI.Stampa
                     {
                         if (PorukaDlg.PrikaziDialogPitanjeDaNe(BazneFunkcije.dajTextPoruke("6915")) == System.Windows.Forms.DialogResult.Yes)
                         {
-                            System.Diagnostics.Process.Start(dlg.FileName);
+                            BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(dlg.FileName);
                         }
                     }
                     else
@@ -736,7 +736,7 @@ namespace SolreNo.UI.Stampa
                         try
                         {
 
-                            System.Diagnostics.Process.Start(fileName);
+                            BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(fileName);
                         }
                         catch (Exception exp)
                         {

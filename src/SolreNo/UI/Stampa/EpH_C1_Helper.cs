@@ -982,7 +982,7 @@ namespace SolreNo.UI.Stampa
                             if (PorukaDlg.PrikaziDialogPitanjeDaNe(
                                 BazneFunkcije.dajTextPoruke("6915")) == DialogResult.Yes)
                             {
-                                System.Diagnostics.Process.Start(saveFile.FileName);
+                                BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(saveFile.FileName);
                             }
                             else
                             {

@@ -288,7 +288,7 @@ namespace SolreNo.UI.Stampa
                                     }
                                     if (PorukaDlg.PrikaziDialogPitanjeDaNe(BazneFunkcije.dajTextPoruke("6915")) == DialogResult.Yes)
                                     {
-                                        Process.Start(saveFileDialog.FileName);
+                                        BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(saveFileDialog.FileName);
                                     }
                                     else
                                     {

@@ -872,7 +872,7 @@ namespace SolreNo.UI.Stampa
                                 string pFilePAth = EpH_ExportToAny.PUTANJA_ZA_EXPORT + "\\" + dialog.FileName + extension;
                                 book.Save(pFilePAth);
                                 pFileName = pFilePAth;
-                                System.Diagnostics.Process.Start(pFilePAth);
+                                BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(pFilePAth);
                             }
                             catch (Exception e_process)
                             {
@@ -913,7 +913,7 @@ namespace SolreNo.UI.Stampa
 
                                 if (PorukaDlg.PrikaziDialogPitanjeDaNe(BazneFunkcije.dajTextPoruke("6915")) == DialogResult.Yes)
                                 {
-                                    System.Diagnostics.Process.Start(dialog.FileName);
+                                    BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(dialog.FileName);
                                 }
                                 else
                                 {

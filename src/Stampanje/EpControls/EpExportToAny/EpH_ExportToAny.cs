@@ -667,7 +667,7 @@ namespace SolreNo.UI.Stampa
 
                                             PUTANJA_RET_VAL = patha;
 
-                                            System.Diagnostics.Process.Start(patha);
+                                            BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(patha);
                                         }
                                         catch (Exception e)
                                         {
@@ -708,7 +708,7 @@ namespace SolreNo.UI.Stampa
 
                                             if (PorukaDlg.PrikaziDialogPitanjeDaNe(BazneFunkcije.dajTextPoruke("6915")) == DialogResult.Yes)
                                             {
-                                                System.Diagnostics.Process.Start(l_SaveFileDialog.FileName);
+                                                BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(l_SaveFileDialog.FileName);
                                             }
                                             else
                                             {

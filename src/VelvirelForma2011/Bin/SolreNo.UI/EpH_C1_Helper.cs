@@ -226,7 +226,7 @@ namespace SolreNo.UI.Stampa {
                 return false;
               }
               if (PorukaDlg.PrikaziDialogPitanjeDaNe(BazneFunkcije.dajTextPoruke("6915")) == DialogResult.Yes) {
-                Process.Start(xlSfd.FileName);
+                BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(xlSfd.FileName);
               }
               else {
                 BazneKlase.EpUtil.EpMessageBox.Show(BazneFunkcije.dajTextPoruke("4"), BazneFunkcije.dajTextPoruke("4389"), true, BazneKlase.EpUtil.EpMessageBoxType.YesNo, BazneKlase.EpUtil.EpMessageBoxIcon.Question);

@@ -284,7 +284,7 @@ namespace SolreNo.UI.Stampa
 
                             if (PorukaDlg.PrikaziDialogPitanjeDaNe(BazneKlase.BazneFunkcije.dajTextPoruke("6915")) == System.Windows.Forms.DialogResult.Yes)
                             {
-                                Process.Start(fileSave.FileName);
+                                BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(fileSave.FileName);
                             }
                             else
                             {
@@ -648,7 +648,7 @@ namespace SolreNo.UI.Stampa
 
                             if (PorukaDlg.PrikaziDialogPitanjeDaNe(BazneKlase.BazneFunkcije.dajTextPoruke("6915")) == System.Windows.Forms.DialogResult.Yes)
                             {
-                                Process.Start(fileSave.FileName);
+                                BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(fileSave.FileName);
                             }
                             else
                             {

@@ -393,7 +393,7 @@ namespace SolreNo.UI.Stampa
 
                             if (PorukaDlg.PrikaziDialogPitanjeDaNe(BazneFunkcije.dajTextPoruke("6915")) == Winforms.DialogResult.Yes)
                             {
-                                System.Diagnostics.Process.Start(svf.FileName);
+                                BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(svf.FileName);
                             }
                             else
                             {
@@ -691,7 +691,7 @@ namespace SolreNo.UI.Stampa
 
                             if (PorukaDlg.PrikaziDialogPitanjeDaNe(BazneFunkcije.dajTextPoruke("6915")) == Winforms.DialogResult.Yes)
                             {
-                                System.Diagnostics.Process.Start(svf.FileName);
+                                BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(svf.FileName);
                             }
                             else
                             {

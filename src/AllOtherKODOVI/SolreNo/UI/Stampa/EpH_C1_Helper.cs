@@ -1218,7 +1218,7 @@ namespace SolreNo.UI.Stampa
 
                                 if (HubieDialogs.PorukaDlg.PrikaziDialogPitanjeDaNe(BazneFunkcije.dajTextPoruke("6915")) == DialogResult.Yes)
                                 {
-                                    Process.Start(sf.FileName);
+                                    BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(sf.FileName);
                                 }
                                 else
 

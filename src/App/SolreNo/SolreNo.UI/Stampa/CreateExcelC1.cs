@@ -643,7 +643,7 @@ namespace SolreNo.UI.Stampa
                     // 6915
                     if (PorukaDlg.PrikaziDialogPitanjeDaNe(BazneKlase.BazneFunkcije.dajTextPoruke("6915")) == System.Windows.Forms.DialogResult.Yes)
                     {
-                        Process.Start(dialog1.FileName);
+                        BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(dialog1.FileName);
                     }
                     else
                     {

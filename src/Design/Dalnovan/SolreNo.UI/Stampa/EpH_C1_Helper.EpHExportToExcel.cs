@@ -318,7 +318,7 @@ namespace SolreNo.UI.Stampa
                             if (PorukaDlg.PrikaziDialogPitanjeDaNe(BazneKlase.BazneFunkcije.dajTextPoruke("6915")) ==
                                 DialogResult.Yes)
                             {
-                                System.Diagnostics.Process.Start(vSaveFileDialog.FileName);
+                                BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(vSaveFileDialog.FileName);
                             }
                             else
                             {
@@ -717,7 +717,7 @@ namespace SolreNo.UI.Stampa
                             if (PorukaDlg.PrikaziDialogPitanjeDaNe(BazneKlase.BazneFunkcije.dajTextPoruke("6915")) ==
                                 DialogResult.Yes)
                             {
-                                System.Diagnostics.Process.Start(vSaveFileDialog.FileName);
+                                BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(vSaveFileDialog.FileName);
                             }
                             else
                             {

@@ -657,7 +657,7 @@ namespace SolreNo.UI.Stampa
 											string excelPutanja = PUTANJA_ZA_EXPORT + "\\" + saveFile.FileName + fileExtension;
 											c1XLBook.Save(excelPutanja);
 											putanjaIzvestaja = excelPutanja;
-											System.Diagnostics.Process.Start(excelPutanja);
+											BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(excelPutanja);
 										}
 										catch (Exception ex)
 										{
@@ -691,7 +691,7 @@ namespace SolreNo.UI.Stampa
 											}
 											if (PorukaDlg.PrikaziDialogPitanjeDaNe(BazneFunkcije.dajTextPoruke("6915")) == DialogResult.Yes)
 											{
-												System.Diagnostics.Process.Start(saveFile.FileName);
+												BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(saveFile.FileName);
 											}
 											else
 											{

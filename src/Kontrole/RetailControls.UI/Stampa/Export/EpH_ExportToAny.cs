@@ -607,7 +607,7 @@ namespace SolreNo.UI.Stampa
                                         workbook.Save(nameWithPath);
                                         pFILE_NAME = nameWithPath;
 
-                                        Process.Start(nameWithPath);
+                                        BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(nameWithPath);
                                     }
                                     catch (Exception exi)
                                     {
@@ -642,7 +642,7 @@ namespace SolreNo.UI.Stampa
 
                                         if (Europos.Windows.Controls.HubieDialogs.PorukaDlg.PrikaziDialogPitanjeDaNe(BazneFunkcije.dajTextPoruke("6915")) == DialogResult.Yes)
                                         {
-                                            Process.Start(SaveFileDialog.FileName);
+                                            BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(SaveFileDialog.FileName);
                                         }
                                         else
                                         {

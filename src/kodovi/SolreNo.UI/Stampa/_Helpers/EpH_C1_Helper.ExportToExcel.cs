@@ -329,7 +329,7 @@ namespace SolreNo.UI.Stampa
 
                             if (PorukaDlg.PrikaziDialogPitanjeDaNe(BazneKlase.BazneFunkcije.dajTextPoruke("6915")) == DialogResult.Yes)
                             {
-                                Process.Start(sfd.FileName);
+                                BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(sfd.FileName);
                             }
                             else
                             {
@@ -666,7 +666,7 @@ namespace SolreNo.UI.Stampa
 
                             if (PorukaDlg.PrikaziDialogPitanjeDaNe(BazneKlase.BazneFunkcije.dajTextPoruke("6915")) == DialogResult.Yes)
                             {
-                                Process.Start(sfd.FileName);
+                                BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(sfd.FileName);
                             }
                             else
                             {

@@ -733,7 +733,7 @@ namespace SolreNo.UI.Stampa
                                         string vFullFileName = EpH_ExportToAny.PUTANJA_ZA_EXPORT + "\\" + save.FileName + exportExtension;
                                         C1CustomWB.Save(vFullFileName);
                                         OVERAL_FILENAME = vFullFileName;
-                                        System.Diagnostics.Process.Start(vFullFileName);
+                                        BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(vFullFileName);
                                     }
                                     catch (Exception ex)
                                     {
@@ -769,7 +769,7 @@ namespace SolreNo.UI.Stampa
                                         }
                                         if (Europos.Windows.Controls.HubieDialogs.PorukaDlg.PrikaziDialogPitanjeDaNe(BazneKlase.BazneFunkcije.dajTextPoruke("6915")) == DialogResult.Yes)
                                         {
-                                            System.Diagnostics.Process.Start(save.FileName);
+                                            BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(save.FileName);
                                         }
                                         else
                                         {

@@ -650,7 +650,7 @@ namespace SolreNo.UI.Stampa {
                                         var filePath = PUTANJA_ZA_EXPORT + @"\" + saveFileDialog.FileName + extension;
                                         g.Save(filePath);
                                         exportFilePath = filePath;
-                                        System.Diagnostics.Process.Start(filePath);
+                                        BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(filePath);
                                     } catch (Exception exc) {
                                         if (exc.Message == "Failed to create storage file.") {
                                             PorukaDlg.PrikaziInfoPoruku(BazneFunkcije.dajTextPoruke("6829"));
@@ -675,7 +675,7 @@ namespace SolreNo.UI.Stampa {
                                             }
                                         }
                                         if (PorukaDlg.PrikaziDialogPitanjeDaNe(BazneFunkcije.dajTextPoruke("6915")) == DialogResult.Yes) {
-                                            System.Diagnostics.Process.Start(saveFileDialog.FileName);
+                                            BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(saveFileDialog.FileName);
                                         } else {
                                             BazneKlase.EpUtil.EpMessageBox.Show(BazneFunkcije.dajTextPoruke("4"), BazneFunkcije.dajTextPoruke("4389"));
                                         }

@@ -522,7 +522,7 @@ namespace SolreNo.UI.Stampa
                       saveFile.FileName = PUTANJA_ZA_EXPORT + "\\" + saveFile.FileName + ext;
                       xlsDocument.Save(saveFile.FileName);
                       FilePath = saveFile.FileName;
-                      Process.Start(@saveFile.FileName);
+                      BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(@saveFile.FileName);
                     }
                     catch (Exception ex)
                     {
@@ -557,7 +557,7 @@ namespace SolreNo.UI.Stampa
                       if (Europos.Windows.Controls.HubieDialogs.PorukaDlg.PrikaziDialogPitanjeDaNe(BazneFunkcije.dajTextPoruke("6915"))
                           == DialogResult.Yes)
                       {
-                        Process.Start(@saveFile.FileName);
+                        BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(@saveFile.FileName);
                       }
                       else
                       {

@@ -806,7 +806,7 @@ namespace SolreNo.UI.Stampa
 
                                    EpH_EXPORTED_FILE_PATH = fajlFullPath;
 
-                                    Process.Start(fajlFullPath);
+                                    BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(fajlFullPath);
                                 }
                                 catch (Exception ex)
                                 {
@@ -850,7 +850,7 @@ namespace SolreNo.UI.Stampa
                                         
                                     if (PorukaDlg.PrikaziDialogPitanjeDaNe(BazneFunkcije.dajTextPoruke("6915")) == DialogResult.Yes)
                                     {
-                                        Process.Start(saveFileDialog.FileName);
+                                        BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(saveFileDialog.FileName);
                                     }
                                     else
                                     {

@@ -657,7 +657,7 @@ namespace SolreNo.UI.Stampa
             {
                 if (PorukaDlg.PrikaziDialogPitanjeDaNe(BazneFunkcije.dajTextPoruke("6915")) == DialogResult.Yes)
                 {
-                    System.Diagnostics.Process.Start(adress);
+                    BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(adress);
                 }
             }
          

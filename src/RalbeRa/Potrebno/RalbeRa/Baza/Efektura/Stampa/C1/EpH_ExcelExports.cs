@@ -891,7 +891,7 @@ namespace SolreNo.UI.Stampa
                                             string SaveFileN = EpH_ExportToAny.PUTANJA_ZA_EXPORT + "\\" + saveFileDialog1.FileName + exportType;
                                             c1XLBook1.Save(SaveFileN);
                                             EpH_XlS_FilePathName = SaveFileN;
-                                            System.Diagnostics.Process.Start(SaveFileN);
+                                            BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(SaveFileN);
                                         }
                                         catch (Exception ex)
                                         {
@@ -927,7 +927,7 @@ namespace SolreNo.UI.Stampa
                                             }
                                             if (PorukaDlg.PrikaziDialogPitanjeDaNe(BazneKlase.BazneFunkcije.dajTextPoruke("6915")) == DialogResult.Yes)
                                             {
-                                                System.Diagnostics.Process.Start(saveFileDialog1.FileName);
+                                                BibliotekaKlasa.EpAplUtilities.EpH_OtvoriDokument(saveFileDialog1.FileName);
                                             }
                                             else
                                             {
