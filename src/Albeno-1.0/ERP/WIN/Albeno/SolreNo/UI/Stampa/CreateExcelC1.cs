@@ -677,12 +677,12 @@ namespace SolreNo.UI.Stampa
 
         public static void ExportExcel(string HeaderTopic, bool isHeaderReport, DataTable Header, DataTable HeaderDetails, DataTable Details, DataTable Footer, DataSet Summary, bool daLiFarbamNegativne, string SheetName)
         {
-            ExportExcel(HeaderTopic, isHeaderReport, Header, HeaderDetails, Details, Footer, Summary, false, null, null, SheetName);
+            ExportExcel(HeaderTopic, isHeaderReport, Header, HeaderDetails, Details, Footer, Summary, daLiFarbamNegativne, null, null, SheetName);
         }
 
         public static void ExportExcel(string HeaderTopic, bool isHeaderReport, DataTable Header, DataTable HeaderDetails, DataTable Details, DataTable Footer, DataSet Summary, bool daLiFarbamNegativne, DataTable subheaderi,DataTable subfooteri, string SheetName)
         {
-            ExportExcel(HeaderTopic, isHeaderReport, Header, HeaderDetails, Details, Footer, Summary, false, null, null, SheetName, false);
+            ExportExcel(HeaderTopic, isHeaderReport, Header, HeaderDetails, Details, Footer, Summary, daLiFarbamNegativne, subheaderi, subfooteri, SheetName, false);
         } 
         #endregion
     }
