@@ -103,7 +103,7 @@ namespace SolreNo.UI.Stampa
 
                         }
                         var query = tbl_temp.AsEnumerable().Skip(1);
-                        tbl1 = query.CopyToDataTable<DataRow>();
+                        query.CopyToDataTable(tbl1, LoadOption.OverwriteChanges);
                     }
 
                 }

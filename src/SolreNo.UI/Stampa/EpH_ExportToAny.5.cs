@@ -329,7 +329,7 @@ namespace SolreNo.UI.Stampa
                     Europos.QR.Codec.QRCodeEncoder qrCodeEncoder = new Europos.QR.Codec.QRCodeEncoder();
 
                     //From string
-                    QR_Image_Stream = new System.IO.MemoryStream(qrCodeEncoder.Encode(VerifyUrl, System.Drawing.Imaging.ImageFormat.Gif));
+                    QR_Image_Stream = new System.IO.MemoryStream(qrCodeEncoder.Encode(VerifyUrl, System.Drawing.Imaging.ImageFormat.Png));
                 }
                 catch
                 {

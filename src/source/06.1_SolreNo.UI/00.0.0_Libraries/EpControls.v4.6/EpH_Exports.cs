@@ -101,6 +101,7 @@ namespace SolreNo.UI.Stampa
                                 }
 
                                 File.WriteAllText(fgv_sto_god.FileName, sb.ToString(), System.Text.Encoding.UTF8);
+                                is_Kompajlirano = true;
                             }
                         }
                     }
@@ -331,6 +332,7 @@ namespace SolreNo.UI.Stampa
                                 }
 
                                 File.WriteAllText(fgv_sto_god.FileName, sb.ToString(), System.Text.Encoding.UTF8);
+                                is_Kompajlirano = true;
                             }
                         }
                     }
@@ -586,6 +588,7 @@ namespace SolreNo.UI.Stampa
                                         }
                                         ds.Tables.Add(dtn);
                                         ds.WriteXml(fgv_sto_god.FileName);
+                                        is_Kompajlirano = true;
                                     }
                                 }
                             }
