@@ -60,7 +60,7 @@ namespace BibliotekaKlasa
             }
 
             CollapseExpandBox = COLLAPSE_FROM_TO_LIST.Count > 0;
-            SINGLE_HEADER_ROW_COUNT = HEADER_LINES.Length == 1 ? 1 : 0;
+            SINGLE_HEADER_ROW_COUNT = HEADER_LINES.Length - 1;
             advanceFilter = HEADER_LINES.Length - 1;
         }
 
@@ -76,7 +76,8 @@ namespace BibliotekaKlasa
         public bool VISIBLE { get; set; }
         /// <summary>Redovi zaglavlja kolone.</summary>
         public string[] HEADER_LINES { get; set; }
-        /// <summary>Broj redova zaglavlja kolone sa jednim redom zaglavlja (0 za zaglavlje u vise redova).</summary>
+        /// <summary>Broj redova zajednickog zaglavlja iznad naziva kolone (0 za kolonu sa jednim redom zaglavlja);
+        /// export broji kolone sa ovim redovima da bi naziv kolone stavio ispod njih.</summary>
         public int SINGLE_HEADER_ROW_COUNT { get; set; }
         /// <summary>Broj redova zaglavlja iznad naziva kolone.</summary>
         public int advanceFilter { get; set; }
