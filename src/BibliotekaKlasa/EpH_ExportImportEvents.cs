@@ -99,7 +99,7 @@ namespace BibliotekaKlasa
             EpH_REDOVI_ZAGLAVLJA = redoviZaglavlja;
             EpH_COLUMNS_DATA = columnsData;
             EpH_DGV = dgv;
-            EpH_GROUP_ROW_ITEM_LIST = groupRowItemList;
+            EpH_GROUP_ROW_ITEM_LIST = groupRowItemList ?? new EpH_DGV_GroupedRowsItemList();
             EpH_BrojRedovaZaglavlja = brojRedovaZaglavlja;
             EpH_RowZaglavljaHeight = rowZaglavljaHeight;
             EpH_DODATNI_PODACI = dodatniPodaci;
