@@ -761,6 +761,8 @@ namespace SolreNo.UI.Controls.WPrintButtonsVertical
         /// <param name="e">Mail, ukoliko je sve u redu, kao att. se salje PDF fajl</param>
         protected virtual void OnWPrintButtonsVerticalMailClick(WPrintButtonsVerticalMailEventArgs e)
         {
+            if (WPrintButtonsVerticalMailClick != null)
+                WPrintButtonsVerticalMailClick(this, e);
             if (xNeRadimDefault)
             {
                 xNeRadimDefault = false;
@@ -870,6 +872,8 @@ namespace SolreNo.UI.Controls.WPrintButtonsVertical
         public delegate void WPrintButtonsVerticalAutomaticMailEventHandler(object sender, WPrintButtonsVerticalAutomaticMailEventArgs e);
         protected virtual void OnWPrintButtonsVerticalAutomaticMailClick(WPrintButtonsVerticalAutomaticMailEventArgs e)
         {
+            if (WPrintButtonsVerticalAutomaticMailClick != null)
+                WPrintButtonsVerticalAutomaticMailClick(this, e);
             if (xNeRadimDefault)
             {
                 xNeRadimDefault = false;
