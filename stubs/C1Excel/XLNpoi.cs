@@ -53,7 +53,17 @@ namespace C1.C1Excel
                 }
             }
 
-            using (FileStream fs = new FileStream(fileName, FileMode.Create, FileAccess.Write))
+            FileStream fs;
+            try
+            {
+                fs = new FileStream(fileName, FileMode.Create, FileAccess.Write);
+            }
+            catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
+            {
+                // C1 javlja ovu poruku kada fajl ne moze da se napravi (zakljucan, bez prava, nema foldera)
+                throw new Exception("Failed to create storage file.", ex);
+            }
+            using (fs)
                 wb.Write(fs);
             wb.Close();
         }

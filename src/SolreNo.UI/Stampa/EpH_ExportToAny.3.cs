@@ -872,7 +872,7 @@ namespace SolreNo.UI.Stampa
 
                                     try
                                     {
-                                        actualHeadersCount = lclGVC.OfType<EpH_DGV_Columns_Data>().ToList().Where(me => me.COLUMN_HEADER_TEXT != "").ToList().Count();
+                                        actualHeadersCount = lclGVC.OfType<EpH_DGV_Columns_Data>().ToList().Where(me => me.Column_ID < columnIndex && me.CollapseExpandBox).ToList().Count();
                                     }
                                     catch { }
 

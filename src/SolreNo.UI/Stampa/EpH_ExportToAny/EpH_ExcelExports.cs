@@ -961,10 +961,7 @@ namespace SolreNo.UI.Stampa
                                 try
                                 {
                                     // 22.12.2022.                                  
-                                    I_POMOCNI_IndexListe = COLUMNS_DATA.OfType<EpH_DGV_Columns_Data>().ToList().Where(a => !a.DataPropertyName.ToLower().ToString().Contains("grouping".ToLower())
-                                        && !a.DataPropertyName.ToLower().ToString().Contains("group".ToLower()) &&
-                                        !a.DataPropertyName.ToLower().ToString().Contains("expand".ToLower()) &&
-                                        !a.DataPropertyName.ToLower().ToString().Contains("visible".ToLower())).Count();
+                                    I_POMOCNI_IndexListe = COLUMNS_DATA.OfType<EpH_DGV_Columns_Data>().ToList().Where(a => a.Column_ID < columnIndex && a.CollapseExpandBox).Count();
                                 }
                                 catch { }
 

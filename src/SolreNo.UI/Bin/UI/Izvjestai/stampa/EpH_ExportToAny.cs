@@ -587,7 +587,7 @@ namespace SolreNo.UI.Stampa {
                                 } else {
                                     int collapseColumns = 0;
                                     try {
-                                        collapseColumns = COLUMNS_DATA.OfType<EpH_DGV_Columns_Data>().Where(c1 => c1.COLLAPSE_FROM_TO_LIST.Count == 0).ToList().Count;
+                                        collapseColumns = COLUMNS_DATA.OfType<EpH_DGV_Columns_Data>().Where(c1 => c1.Column_ID < colCounter1 && c1.CollapseExpandBox).ToList().Count;
                                     } catch { }
 
                                     int collapseFromRow = colZaglavljaGridOffsetTo + collapseColumns;

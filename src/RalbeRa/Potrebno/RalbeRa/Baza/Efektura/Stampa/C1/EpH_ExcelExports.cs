@@ -778,7 +778,7 @@ namespace SolreNo.UI.Stampa
                                 HeaderRowCount = 0;
                                 try
                                 {
-                                    HeaderRowCount = columns.Where(c => c.COLUMN_HEADER_TEXT != "").ToList().Count;
+                                    HeaderRowCount = columns.Where(c => c.Column_ID < columnIndex && c.CollapseExpandBox).ToList().Count;
                                 }
                                 catch { }
 
