@@ -1,5 +1,3 @@
-using System;
-
 namespace BibliotekaKlasa
 {
     #region Tipovi podataka kolona (export / import)

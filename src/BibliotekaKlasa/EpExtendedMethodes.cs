@@ -32,14 +32,6 @@ namespace BibliotekaKlasa
         }
 
         /// <summary>
-        /// Obican poziv (i kroz "using static BibliotekaKlasa.EpExtendedMethodes"): null, DBNull ili prazan tekst vrednosti.
-        /// </summary>
-        public static bool EpH_IsNullOrWhiteSpace(object vrednost)
-        {
-            return vrednost == null || vrednost is DBNull || string.IsNullOrWhiteSpace(vrednost.ToString());
-        }
-
-        /// <summary>
         /// Zamenjuje znakove koji ne smeju u naziv fajla zadatim tekstom.
         /// </summary>
         public static string EpH_RemoveInvalidFilePathCharacters(this string tekst, string zamena)

@@ -59,13 +59,6 @@ namespace C1.C1Excel
             PonoviRedOd = rowFrom;
             PonoviRedDo = rowTo;
         }
-
-        /// <summary>Postojeca celija ili null (bez pravljenja novih redova/celija).</summary>
-        internal XLCell PostojecaCelija(int row, int col)
-        {
-            if (row >= Rows.Count) return null;
-            return Rows[row].PostojecaCelija(col);
-        }
     }
 
     public class XLCell

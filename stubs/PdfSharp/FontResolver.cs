@@ -1,6 +1,5 @@
 // Zamena za Windows fontove koje PDFsharp 6 trazi (stand-in): na Linuxu/Mono nema Arial, Consolas...
 // pa se za svako ime familije koje kod trazi daju TrueType fontovi masine (DejaVu, paket fonts-dejavu-core).
-using System;
 using System.IO;
 using PdfSharp.Fonts;
 

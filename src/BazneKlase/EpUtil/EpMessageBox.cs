@@ -1,8 +1,3 @@
-// Neki fajlovi pisu EpUtil.EpMessageBox uz samo "using BazneKlase;" (SolreNo.UI/Stampa/EpH_C1_Helper.cs,
-// SolreNo.UI/Bin/UI/Izvjestai/stampa/EpH_ExportToAny.cs), a drugi "using BazneKlase.EpUtil;":
-// alias za ceo projekat cini da oba oblika pokazuju na isti namespace.
-global using EpUtil = BazneKlase.EpUtil;
-
 using System.Windows.Forms;
 
 namespace BazneKlase.EpUtil
