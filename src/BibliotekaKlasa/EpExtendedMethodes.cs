@@ -32,6 +32,14 @@ namespace BibliotekaKlasa
         }
 
         /// <summary>
+        /// Isto, za poziv bez primaoca (using static), gde extension metoda nije dostupna.
+        /// </summary>
+        public static bool EpH_IsNullOrWhiteSpace(object vrednost)
+        {
+            return vrednost == null || vrednost == DBNull.Value || string.IsNullOrWhiteSpace(vrednost.ToString());
+        }
+
+        /// <summary>
         /// Zamenjuje znakove koji ne smeju u naziv fajla zadatim tekstom.
         /// </summary>
         public static string EpH_RemoveInvalidFilePathCharacters(this string tekst, string zamena)

@@ -112,7 +112,7 @@ namespace SolreNo.UI.Stampa
                                     {
                                         var EPH_KOMENTAR = ((IEpDGV_ColumnHeaderCell)col.HeaderCell).EpKomentarKolone;
 
-                                        if (!EpExtendedMethodes.EpH_IsNullOrWhiteSpace(EPH_KOMENTAR))
+                                        if (!EpH_IsNullOrWhiteSpace(EPH_KOMENTAR))
                                         {
                                             int countLines = EPH_KOMENTAR.Split(new[] { "\r\n", "\r", "\n" }, StringSplitOptions.None).Count();
                                             sheet.Comments.Add(headRowIndex, columnIndex, col.HeaderText, EPH_KOMENTAR, true);
@@ -201,32 +201,32 @@ namespace SolreNo.UI.Stampa
                                                 switch (aggregationItem.DATA_TYPE)
                                                 {
                                                     case EpAggregationDataType.TYPEDATE:
-                                                        var date = AspExt.AspToDateTime(dataRow.Cells[aggregationItem.INDEX].FormattedValue);
+                                                        var date = AspToDateTime(dataRow.Cells[aggregationItem.INDEX].FormattedValue);
                                                         cellDataFormatted = date.Date.Year < 1900 ? "" : date.Date.ToString("dd.MM.yyyy");
                                                         aggregationStyle.Format = EpH_StylesUNI.ST_BOLD_TEXT_CENTER.Format;
                                                         aggregationStyle.AlignHorz = EpH_StylesUNI.ST_BOLD_TEXT_CENTER.AlignHorz;
                                                         break;
 
                                                     case EpAggregationDataType.TYPEDECIMAL:
-                                                        cellDataFormatted = AspExt.AspToDecimal(dataRow.Cells[aggregationItem.INDEX].FormattedValue);
+                                                        cellDataFormatted = AspToDecimal(dataRow.Cells[aggregationItem.INDEX].FormattedValue);
                                                         aggregationStyle.Format = EpH_StylesUNI.ST_BOLD_DECIMAL.Format;
                                                         aggregationStyle.AlignHorz = EpH_StylesUNI.ST_BOLD_DECIMAL.AlignHorz;
                                                         break;
 
                                                     case EpAggregationDataType.TYPEINT16:
-                                                        cellDataFormatted = AspExt.AspToInt16(dataRow.Cells[aggregationItem.INDEX].FormattedValue);
+                                                        cellDataFormatted = AspToInt16(dataRow.Cells[aggregationItem.INDEX].FormattedValue);
                                                         aggregationStyle.Format = EpH_StylesUNI.ST_BOLD_N.Format;
                                                         aggregationStyle.AlignHorz = EpH_StylesUNI.ST_BOLD_N.AlignHorz;
                                                         break;
 
                                                     case EpAggregationDataType.TYPEINT32:
-                                                        cellDataFormatted = AspExt.AspToInt32(dataRow.Cells[aggregationItem.INDEX].FormattedValue);
+                                                        cellDataFormatted = AspToInt32(dataRow.Cells[aggregationItem.INDEX].FormattedValue);
                                                         aggregationStyle.Format = EpH_StylesUNI.ST_BOLD_N.Format;
                                                         aggregationStyle.AlignHorz = EpH_StylesUNI.ST_BOLD_N.AlignHorz;
                                                         break;
 
                                                     case EpAggregationDataType.TYPEINT64:
-                                                        cellDataFormatted = AspExt.AspToInt64(dataRow.Cells[aggregationItem.INDEX].FormattedValue);
+                                                        cellDataFormatted = AspToInt64(dataRow.Cells[aggregationItem.INDEX].FormattedValue);
                                                         aggregationStyle.Format = EpH_StylesUNI.ST_BOLD_N.Format;
                                                         aggregationStyle.AlignHorz = EpH_StylesUNI.ST_BOLD_N.AlignHorz;
                                                         break;
@@ -282,7 +282,7 @@ namespace SolreNo.UI.Stampa
                                                     break;
 
                                                 case EpDataTypes.TYPEDECIMAL:
-                                                    cellData = AspExt.AspToDecimal(dataRow.Cells[dataCell.OwningColumn.Name].FormattedValue);
+                                                    cellData = AspToDecimal(dataRow.Cells[dataCell.OwningColumn.Name].FormattedValue);
                                                     var regularStyle = EpH_StylesUNI.ST_REGULAR_DECIMAL.Clone();
                                                     regularStyle.Format = dataCell.OwningColumn.DefaultCellStyle.Format;
 
@@ -295,7 +295,7 @@ namespace SolreNo.UI.Stampa
                                         }
                                         else if (dataCell.OwningColumn.DefaultCellStyle.Tag is List<Color> && dataCell.ValueType == typeof(Boolean))
                                         {
-                                            var _boolean = AspExt.AspToBoolean(dataRow.Cells[dataCell.OwningColumn.Name].FormattedValue);
+                                            var _boolean = AspToBoolean(dataRow.Cells[dataCell.OwningColumn.Name].FormattedValue);
                                             var c = dataCell.OwningColumn.DefaultCellStyle.Tag as List<Color>;
                                             var _col = c[_boolean ? 1 : 0];
                                             cellData = _boolean ? BULLET_MARK : "";
@@ -330,7 +330,7 @@ namespace SolreNo.UI.Stampa
                                                     {
                                                         if (dataCell.FormattedValueType == typeof(string))
                                                         {
-                                                            if (EpExtendedMethodes.EpH_IsNullOrWhiteSpace(dataRow.Cells[dataCell.OwningColumn.Name].FormattedValue.ToString()))
+                                                            if (EpH_IsNullOrWhiteSpace(dataRow.Cells[dataCell.OwningColumn.Name].FormattedValue.ToString()))
                                                             {
                                                                 cellData = "";
                                                             }
@@ -355,13 +355,13 @@ namespace SolreNo.UI.Stampa
                                                     {
                                                         if (dataCell.FormattedValueType == typeof(string))
                                                         {
-                                                            if (EpExtendedMethodes.EpH_IsNullOrWhiteSpace(dataRow.Cells[dataCell.OwningColumn.Name].FormattedValue.ToString()))
+                                                            if (EpH_IsNullOrWhiteSpace(dataRow.Cells[dataCell.OwningColumn.Name].FormattedValue.ToString()))
                                                             {
                                                                 cellData = "";
                                                             }
                                                             else
                                                             {
-                                                                var value = AspExt.AspToInt32(dataRow.Cells[dataCell.OwningColumn.Name].FormattedValue);
+                                                                var value = AspToInt32(dataRow.Cells[dataCell.OwningColumn.Name].FormattedValue);
                                                                 if (value == 0)
                                                                 {
                                                                     cellData = bfMojCaption("350");
@@ -403,7 +403,7 @@ namespace SolreNo.UI.Stampa
                                     }
                                     else if (dataCell.ValueType == typeof(DateTime))
                                     {
-                                        var date = AspExt.AspToDateTime(dataRow.Cells[dataCell.OwningColumn.Name].FormattedValue);
+                                        var date = AspToDateTime(dataRow.Cells[dataCell.OwningColumn.Name].FormattedValue);
                                         cellData = date.Date.Year < 1900 ? "" : date.Date.ToString("dd.MM.yyyy");
 
                                         sheet[rowIndex, columnIndex].Style = (!isONE ? EpH_StylesUNI.ST_REGULAR_DATE : EpH_StylesUNI.ST_BOLD_DATE);
@@ -417,7 +417,7 @@ namespace SolreNo.UI.Stampa
                                         {
                                             if (dataCell.FormattedValueType == typeof(string))
                                             {
-                                                if (EpExtendedMethodes.EpH_IsNullOrWhiteSpace(dataRow.Cells[dataCell.OwningColumn.Name].FormattedValue.ToString()))
+                                                if (EpH_IsNullOrWhiteSpace(dataRow.Cells[dataCell.OwningColumn.Name].FormattedValue.ToString()))
                                                 {
                                                     cellData = "";
                                                 }
