@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Drawing;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Windows.Forms;
 using BibliotekaKlasa.Kolekcije;
@@ -516,8 +517,21 @@ namespace SolreNo.UI.Tests
             string template = Fajl("sablon_plain.xlsx");
             using (var wb = new XSSFWorkbook())
             {
-                wb.CreateSheet("Sablon").CreateRow(0).CreateCell(0).SetCellValue("Logo firme");
+                ICell logo = wb.CreateSheet("Sablon").CreateRow(0).CreateCell(0);
+                logo.SetCellValue("Logo firme");
+                logo.CellStyle = wb.CreateCellStyle();
+                logo.CellStyle.SetFont(wb.CreateFont());
+                logo.CellStyle.GetFont(wb).IsBold = true;
                 using (var fs = File.Create(template)) wb.Write(fs);
+            }
+            // ispuna bez tipa, <patternFill/>, kako je pisu openpyxl i drugi: "bez ispune"
+            using (var zip = new ZipArchive(File.Open(template, FileMode.Open), ZipArchiveMode.Update))
+            {
+                string stilovi;
+                using (var r = new StreamReader(zip.GetEntry("xl/styles.xml").Open())) stilovi = r.ReadToEnd();
+                zip.GetEntry("xl/styles.xml").Delete();
+                using (var w = new StreamWriter(zip.CreateEntry("xl/styles.xml").Open()))
+                    w.Write(stilovi.Replace("<patternFill patternType=\"none\"/>", "<patternFill/>"));
             }
             string f = Fajl("popunjen.xlsx");
             using (var d = new Dijalozi(f, "No"))

@@ -623,7 +623,7 @@ namespace C1.C1Excel
                 stil.Font = new Font(f.FontName, (float)f.FontHeightInPoints, fs);
                 stil.ForeColor = f is XSSFFont xf ? Boja(xf.GetXSSFColor()) : Boja(((HSSFFont)f).GetHSSFColor((HSSFWorkbook)_wb));
 
-                if (cs.FillPattern == FillPattern.SolidForeground)
+                if (Ispuna(cs) == FillPattern.SolidForeground)
                     stil.BackColor = Boja(cs.FillForegroundColorColor);
 
                 switch (cs.Alignment)
@@ -664,6 +664,15 @@ namespace C1.C1Excel
 
                 _stilovi.Add(cs.Index, stil);
                 return stil;
+            }
+
+            /// <summary>Uzorak ispune; &lt;patternFill/&gt; bez tipa (pisu ga openpyxl i drugi) je "bez ispune", na njemu NPOI baca izuzetak.</summary>
+            private FillPattern Ispuna(ICellStyle cs)
+            {
+                XSSFCellStyle xs = cs as XSSFCellStyle;
+                if (xs != null && ((XSSFWorkbook)_wb).GetStylesSource().GetFillAt((int)xs.GetCoreXf().fillId).GetCTFill().GetPatternFill()?.IsSetPatternType() == false)
+                    return FillPattern.NoFill;
+                return cs.FillPattern;
             }
 
             private static Color Boja(IColor boja)
