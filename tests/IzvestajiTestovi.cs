@@ -57,6 +57,7 @@ namespace SolreNo.UI.Tests
         static DataTable PopdvStavke()
         {
             var dt = new DataTable("POPDV");
+            dt.Columns.Add("Pk_Id", typeof(int));
             dt.Columns.Add("grouping", typeof(int));
             dt.Columns.Add("fk_st_645", typeof(int));
             dt.Columns.Add("naziv_fk_st_645", typeof(string));
@@ -72,9 +73,9 @@ namespace SolreNo.UI.Tests
             dt.Columns.Add("OS_Osnovica", typeof(decimal));
             dt.Columns.Add("OS_PDV", typeof(decimal));
             var d = new DateTime(2024, 3, 15);
-            dt.Rows.Add(100, 64501, "Opšta stopa 20%", "Sa PDV-om", 1, d, "01", "Centrala", "101", "Kupac d.o.o.", "", "", 0m, 0m);
-            dt.Rows.Add(0, 64501, "Opšta stopa 20%", "Sa PDV-om", 1, d, "01", "Centrala", "101", "Kupac d.o.o.", "R-1/24", "Račun", 1000m, 200m);
-            dt.Rows.Add(0, 64501, "Opšta stopa 20%", "Sa PDV-om", 2, d, "01", "Centrala", "102", "Drugi kupac", "R-2/24", "Račun", 500m, 100m);
+            dt.Rows.Add(1, 100, 64501, "Opšta stopa 20%", "Sa PDV-om", 1, d, "01", "Centrala", "101", "Kupac d.o.o.", "", "", 0m, 0m);
+            dt.Rows.Add(2, 0, 64501, "Opšta stopa 20%", "Sa PDV-om", 1, d, "01", "Centrala", "101", "Kupac d.o.o.", "R-1/24", "Račun", 1000m, 200m);
+            dt.Rows.Add(3, 0, 64501, "Opšta stopa 20%", "Sa PDV-om", 2, d, "01", "Centrala", "102", "Drugi kupac", "R-2/24", "Račun", 500m, 100m);
             return dt;
         }
 
@@ -303,6 +304,8 @@ namespace SolreNo.UI.Tests
                 Assert.Equal("Red zaglavlja 5", Tekst(s, 9, 0));
                 int dok = Red(s, "R-1/24");
                 Assert.True(dok > 11, dok.ToString());
+                // naslov kolone stoji iznad svojih podataka (Pk_Id se ne izvozi)
+                Assert.Equal(s.GetRow(Red(s, "Broj")).Cells.First(c => c.ToString() == "Broj").ColumnIndex, s.GetRow(dok).Cells.First(c => c.ToString() == "R-1/24").ColumnIndex);
                 Assert.Contains("Opšta stopa 20%|Sa PDV-om".Split('|'), t => s.GetRow(dok - 1).Cells.Any(c => c.ToString().Contains(t)));   // red grupe iznad dokumenata
                 Assert.Equal(1, s.GetRow(dok).OutlineLevel);
                 Assert.Contains(s.GetRow(dok).Cells, c => c.CellType == CellType.Numeric && c.NumericCellValue == 1000);

@@ -178,6 +178,7 @@ namespace SolreNo.UI.Stampa
 
                                 if (IsContinue(_col, "Pk_Id"))
                                 {
+                                    continue;
                                 }
                                 else if (IsContinue(_col, "Id"))
                                     continue;
