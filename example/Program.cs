@@ -55,12 +55,8 @@ namespace SolreNo.UI.Example
             // izvestaj nad podacima primera i traka za stampu/export
             ReportDocument izvestaj = new ReportDocument();
             izvestaj.SetDataSource(uzorak);
-            CrystalReportViewer viewer = new CrystalReportViewer { Dock = DockStyle.Fill, ReportSource = izvestaj };
-            TabControl strane = new TabControl { Dock = DockStyle.Fill };
-            strane.TabPages.Add("Grid");
-            strane.TabPages.Add("Izvestaj");
-            strane.TabPages[0].Controls.Add(dgv);
-            strane.TabPages[1].Controls.Add(viewer);
+            // viewer stoji na samoj formi: tu ga traze sve akcije trake (stampa, PDF, mail)
+            CrystalReportViewer viewer = new CrystalReportViewer { Dock = DockStyle.Bottom, Height = 200, ReportSource = izvestaj };
 
             WPrintButtonsVertical traka = new WPrintButtonsVertical { Dock = DockStyle.Right };
             traka.WPrintButtonsVerticalC1Click += (s, e) => IzveziGrid(x => x.EpH_ExportExcel_UNI_DGV());
@@ -104,7 +100,8 @@ namespace SolreNo.UI.Example
                 new IzborModela(modeli).ShowDialog();
             });
 
-            Controls.Add(strane);
+            Controls.Add(dgv);
+            Controls.Add(viewer);
             Controls.Add(kontrole);
             Controls.Add(traka);
         }

@@ -16,7 +16,7 @@ namespace SolreNo.UI.Controls.WPrintButtons
         public static bool IsLetter(string nazivForme)
         {
             string forme = ConfigurationManager.AppSettings["LetterForme"] ?? string.Empty;
-            foreach (string forma in forme.Split(';'))
+            foreach (string forma in forme.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
             {
                 if (string.Equals(forma.Trim(), nazivForme, StringComparison.OrdinalIgnoreCase))
                     return true;
