@@ -382,7 +382,7 @@ namespace SolreNo.UI.Tests
             Assert.All(kraj, k =>
             {
                 Assert.True(k.EpH_Cancel);
-                Assert.Contains("nije učitan", k.EpH_Poruka);
+                Assert.Contains("Fajl za uvoz nije učitan.", k.EpH_Poruka);
                 Assert.Equal(0, k.EpH_DT.Rows.Count);
             });
         }
