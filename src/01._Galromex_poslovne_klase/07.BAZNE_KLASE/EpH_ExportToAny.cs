@@ -1128,7 +1128,7 @@ namespace SolreNo.UI.Stampa
                                 sheet[2, 0].Value = Setuj.pMestoAktivnogPreduzeca;
                                 sheet[2, 0].Style = EpH_C1_Helper.EpH_StylesUNI.ST_HEADER_0;
 
-                                sy = sy + 2; // Kompanijski logo
+                                sy = sy + 4; // Kompanijski logo
                             }
 
 
