@@ -594,7 +594,7 @@ namespace SolreNo.UI.Stampa
                                     Size sz = Size.Ceiling(g.MeasureString(text + "XX", font));
 
                                     //maximize width of current column
-                                    maxWidth = columnWidths[i];
+                                    if (columnWidths[i] > maxWidth) maxWidth = columnWidths[i];
                                     if (sz.Width > maxWidth) maxWidth = sz.Width;
                                 }
                             }
