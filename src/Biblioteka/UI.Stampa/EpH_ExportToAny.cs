@@ -193,10 +193,11 @@ namespace SolreNo.UI.Stampa
                                         // Aggragation
                                         if (args.EpH_GROUP_ROW_ITEM_LIST.AGGREGATE_ITEMS_LIST.Count > 0)
                                         {
-                                            var aggregationStyle = sheet[rowIndex, 0].Style.Clone();
+                                            var baseAggregationStyle = sheet[rowIndex, 0].Style.Clone();
 
                                             foreach (EpH_DGV_AggregationItem aggregationItem in args.EpH_GROUP_ROW_ITEM_LIST.AGGREGATE_ITEMS_LIST)
                                             {
+                                                var aggregationStyle = baseAggregationStyle.Clone();
                                                 cellDataFormatted = dataRow.Cells[aggregationItem.INDEX].FormattedValue.ToString();
                                                 switch (aggregationItem.DATA_TYPE)
                                                 {
