@@ -431,8 +431,14 @@ namespace SolreNo.UI.Controls.WConsult
 				SqlCommand cmdSelect = new SqlCommand(SPGetData , BazneKlase.Setuj.epConn);
 				cmdSelect.CommandType = CommandType.StoredProcedure;
 				Setuj.epConn.Open();
-				SqlCommandBuilder.DeriveParameters(cmdSelect);
-				Setuj.epConn.Close();
+				try
+				{
+					SqlCommandBuilder.DeriveParameters(cmdSelect);
+				}
+				finally
+				{
+					Setuj.epConn.Close();
+				}
 				cmdSelect.Parameters["@Sifra_Preduzeca"].Value = BazneKlase.Setuj.pAktivnoPreduzece.ToString();
 
 				cmdSelect.Parameters["@tabela"].Value = BibliotekaKlasa.KonfiguracijaSpVratiNazivTabela.VratiNazivTabeleStatStavka(Table, 3553, this.FindForm().GetType().FullName, this.Name);
