@@ -195,11 +195,11 @@ namespace SolreNo.UI.Stampa
 						sheet1[plus, 1].Value = "TOTAL RM";
 
 						plus = plus + 1;
-						var XLST_REGULAR_T = EpH_C1_Helper.EpH_StylesUNI.ST_REGULAR_T;
+						var XLST_REGULAR_T = EpH_C1_Helper.EpH_StylesUNI.ST_REGULAR_T.Clone();
 
 						XLST_REGULAR_T.AlignHorz = XLAlignHorzEnum.Left;
 						XLST_REGULAR_T.AlignVert = XLAlignVertEnum.Center;
-						var XLST_REGULAR_N = EpH_C1_Helper.EpH_StylesUNI.ST_REGULAR_N;
+						var XLST_REGULAR_N = EpH_C1_Helper.EpH_StylesUNI.ST_REGULAR_N.Clone();
 						XLST_REGULAR_N.AlignHorz = XLAlignHorzEnum.Right;
 						XLST_REGULAR_N.AlignVert = XLAlignVertEnum.Center;
 						XLST_REGULAR_N.Format = "#######0.#######";
@@ -209,6 +209,8 @@ namespace SolreNo.UI.Stampa
 						foreach (DataRow dr in exportEvents.EpH_DS.Tables[3].Rows)
 						{
 							VELIKO = dr["veliko"].AspToBoolean();
+							XLST_REGULAR_T = XLST_REGULAR_T.Clone();
+							XLST_REGULAR_N = XLST_REGULAR_N.Clone();
 							if (VELIKO)
 							{
 								XLST_REGULAR_T.Font = new System.Drawing.Font("Arial", 14f, FontStyle.Regular);
@@ -385,8 +387,8 @@ namespace SolreNo.UI.Stampa
 							dddd = dddd + 1;
 						}
 
-						sheet1.Rows[over].Height = 600;
-						for (int i = over + 1; i < over500; i++)
+						if (over > 0) sheet1.Rows[over].Height = 600;
+						for (int i = over + 1; over > 0 && i < over500; i++)
 						{
 							sheet1.Rows[i].Height = 400;
 						}
