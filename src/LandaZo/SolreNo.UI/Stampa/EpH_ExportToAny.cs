@@ -20,6 +20,8 @@ namespace SolreNo.UI.Stampa
             public bool EpH_ExportExcel_UNI_DGV_MS_ROWFLT_RAW()
             {
                 bool OPERATIVNO_RADJEN_EXPORT = false;
+                object EpH_DataTableSource = null;
+                DataGridView EpH_DGV_Izvor = null;
                 string LOKACIJA_SA_IMENOM_FAJLA = "";
                 string COMMENT_FOR_COLUMN_HEADER_CELL = "";
 
@@ -49,7 +51,8 @@ namespace SolreNo.UI.Stampa
 
                     }
 
-                    object EpH_DataTableSource = EpH_StartExportEventArgs.EpH_DGV.DataSource;
+                    EpH_DataTableSource = EpH_StartExportEventArgs.EpH_DGV.DataSource;
+                    EpH_DGV_Izvor = EpH_StartExportEventArgs.EpH_DGV;
                     DataTable EpH_DataTable = new DataTable();
                     if (DGV.DataSource is DataTable)
                     {
@@ -931,6 +934,7 @@ namespace SolreNo.UI.Stampa
                 }
                 finally
                 {
+                    if (EpH_DGV_Izvor != null && EpH_DGV_Izvor.DataSource != EpH_DataTableSource) EpH_DGV_Izvor.DataSource = EpH_DataTableSource;
                     OnEpH_StopExport(new Object(), new EpH_StopExportEventArgs(!OPERATIVNO_RADJEN_EXPORT, LOKACIJA_SA_IMENOM_FAJLA));
                 }
 
