@@ -132,9 +132,9 @@ namespace SolreNo.UI.Controls
 					} 
 					else if (this.Text.Length > 0) 
 					{
-						if (this.Text != Convert.ToDecimal(this.Text).ToString("f" + m_DecPlaces.ToString()))
+						if (this.Text != val.ToString("f" + m_DecPlaces.ToString()))
 						{
-							this.Text = Convert.ToDecimal(this.Text).ToString("f" + m_DecPlaces.ToString());
+							this.Text = val.ToString("f" + m_DecPlaces.ToString());
 						}
 
 					} 
@@ -245,7 +245,7 @@ namespace SolreNo.UI.Controls
 			int y=3;
 			if (this.izlazEnter && this.Text == string.Empty) 
 			{
-				this.Text = DateTime.Now.ToString("dd.MM.yyyy");
+				this.Text = this.DateToString(DateTime.Now);
 				s = this.Text;
 			}
 			else
@@ -253,7 +253,7 @@ namespace SolreNo.UI.Controls
 			{
 				if (this.Text != null && this.Text != "")
 					return true;
-				this.Text = DateTime.Now.ToString("dd.MM.yyyy");
+				this.Text = this.DateToString(DateTime.Now);
 				s = this.Text;
 			}
 			DateTime dt = new DateTime(2000,2,1);
@@ -275,7 +275,7 @@ namespace SolreNo.UI.Controls
 				p = s.Insert(cur, keyChar.ToString());
 				p = p.Remove(cur+1, 1);
 				i = cur = cur + 1;
-				if (cur >= x && cur < x + 2) 
+				if (cur >= x && cur <= x + 2) 
 				{
 					day = Convert.ToInt32(p.Substring(x,1));
 					loDay = p.Substring(x+1,1);
@@ -289,7 +289,7 @@ namespace SolreNo.UI.Controls
 						day = 0;
 						i = x + 3;
 					}
-					if (day == 1 && Convert.ToInt32(loDay) > 2 && x == cur-1) 
+					if (day == 1 && Convert.ToInt32(loDay) > 2 && (x == cur-1 || x == cur-2)) 
 					{
 						p = p.Insert(x+1,"0");
 						p = p.Remove(x+2,1);
