@@ -436,6 +436,8 @@ namespace SolreNo.UI.Stampa
                                 if (IsContinue(dcol, "Id")) continue;
                                 if (IsContinue(dcol, "fk_orgjed")) continue;
                                 if (IsContinue(dcol, "oznacen")) continue;
+                                if (IsContinue(dcol, "KorisnikIzmenio")) continue;
+                                if (IsContinue(dcol, "KorisnikIzmenioDatum")) continue;
 
                                 if (IsContinue(dcol, "SifraOJ"))
                                 {
