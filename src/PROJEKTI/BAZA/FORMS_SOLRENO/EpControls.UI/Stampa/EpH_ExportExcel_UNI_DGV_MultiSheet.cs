@@ -518,7 +518,7 @@ namespace SolreNo.UI.Stampa
                                                 try
                                                 {
                                                     EpH_DGV_Columns_Data epmData1 = EpH_COLUMNS_DATA[columnIndex];
-                                                    image = (r.Cells[c.OwningColumn.Name].OwningColumn as DataGridViewImageColumn).Image;
+                                                    image = (r.Cells[c.OwningColumn.Name].FormattedValue as Image) ?? (r.Cells[c.OwningColumn.Name].OwningColumn as DataGridViewImageColumn).Image;
 
                                                     int imageWidth = C1XLBook.TwipsToPixels(epmData1.COLUMN_WIDTH);
                                                     int imageHeight = 20;
