@@ -745,7 +745,7 @@ namespace SolreNo.UI.Stampa
                                 int HEADER_COUNT = 0;
                                 try
                                 {
-                                    HEADER_COUNT = columns.Where(c => c.COLUMN_HEADER_TEXT != "").ToList().Count;
+                                    HEADER_COUNT = CellRowHeaderLength + 1;
                                 }
                                 catch { }
 
