@@ -550,14 +550,20 @@ namespace SolreNo.UI.Stampa
                 catch (Exception epe)
                 {
                     fl.FileName = fileName + "_" + DateTime.Now.Ticks.ToString() + ".xls";
-                    book.Save(fl.FileName);
-                    if (epe.Message == "Failed to create storage file.")
+                    try
                     {
-                        PorukaDlg.PrikaziInfoPoruku(BazneFunkcije.dajTextPoruke("6829"));
+                        book.Save(fl.FileName);
+                    }
+                    catch (Exception epe2)
+                    {
+                        if (epe2.Message == "Failed to create storage file." || epe.Message == "Failed to create storage file.")
+                        {
+                            PorukaDlg.PrikaziInfoPoruku(BazneFunkcije.dajTextPoruke("6829"));
+                            return;
+                        }
+                        PorukaDlg.PrikaziGresku(epe2.Message);
                         return;
                     }
-                    PorukaDlg.PrikaziGresku(epe.Message);
-                    return;    
                 }      
                 
 
