@@ -121,7 +121,7 @@ namespace SolreNo.UI.Stampa {
                                         }
                                         #endregion
                                         int cellCounter = 0;
-                                        EpH_DGV_GroupedRowItem gk = c.EpH_GROUP_ROW_ITEM_LIST.EpH_FirstOrDefault((p => (int)dataGridViewRow.Cells[p.GROUPED_COLUMN_NAME].FormattedValue == p.GROUP_INDEX), new EpH_DGV_GroupedRowItem());
+                                        EpH_DGV_GroupedRowItem gk = c.EpH_GROUP_ROW_ITEM_LIST.EpH_FirstOrDefault((p => grouping == p.GROUP_INDEX), new EpH_DGV_GroupedRowItem());
                                         if (gk.GROUP_INDEX != 0) {
                                             s[rowCounter, cellCounter].Value = gk.HEADER_TEXT + " : " + dataGridViewRow.Cells[(gk.GROUPED_COLUMN_NAME)].FormattedValue.ToString();
                                             var XLCellRange = new C1.C1Excel.XLCellRange(rowCounter, rowCounter, cellCounter, COLUMNS_DATA.Count - 1);
