@@ -468,8 +468,14 @@ namespace SolreNo.UI.Controls.WConsult
             SqlCommand cmdGetData = new SqlCommand(this.SPGetData, BazneKlase.Setuj.epConn);
             cmdGetData.CommandType = CommandType.StoredProcedure;
             BazneKlase.Setuj.epConn.Open();
-            SqlCommandBuilder.DeriveParameters(cmdGetData);
-            BazneKlase.Setuj.epConn.Close();
+            try
+            {
+               SqlCommandBuilder.DeriveParameters(cmdGetData);
+            }
+            finally
+            {
+               BazneKlase.Setuj.epConn.Close();
+            }
             cmdGetData.Parameters["@Sifra_Preduzeca"].Value = BazneKlase.Setuj.pAktivnoPreduzece.ToString();
 
             cmdGetData.Parameters["@tabela"].Value = BibliotekaKlasa.KonfiguracijaSpVratiNazivTabela.VratiNazivTabeleStatStavka(Table, 3553, this.FindForm().GetType().FullName, this.Name);
