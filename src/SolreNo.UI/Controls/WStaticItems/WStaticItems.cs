@@ -111,7 +111,7 @@ namespace SolreNo.UI.Controls.WStaticItems
                        wComboBox1.Items.Add(returnRow["Naziv_Stavke"].ToString().Trim());
                    }
 
-                   wComboBox1.SelectedIndex = 0;
+                   if (wComboBox1.Items.Count > 0) wComboBox1.SelectedIndex = 0;
 
                    if (TextID == "0")
                    {
@@ -348,6 +348,8 @@ namespace SolreNo.UI.Controls.WStaticItems
            {
                FillDataSet();
 
+               if (dataSet1.Tables.Count > 0 && dataSet1.Tables[0].Rows.Count > 0)
+               {
                StaticItem = dataSet1.Tables[0].Rows[0]["Naziv_Stavke"].ToString();
                StaticItemID = Convert.ToInt32(dataSet1.Tables[0].Rows[0]["Fk_Stat_Stavke"].ToString());
                Par = dataSet1.Tables[0].Rows[0]["Parametar_Stavke"].ToString();
@@ -355,6 +357,7 @@ namespace SolreNo.UI.Controls.WStaticItems
                Par2 = dataSet1.Tables[0].Rows[0]["Parametar_Stavke2"].ToString();
                Par3 = dataSet1.Tables[0].Rows[0]["Parametar_Stavke3"].ToString();
                Par4 = dataSet1.Tables[0].Rows[0]["Parametar_Stavke4"].ToString();
+               }
 
                wComboBox1.EditStyle = EditStyle.Selectable;
 
