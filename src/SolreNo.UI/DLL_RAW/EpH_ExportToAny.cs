@@ -111,7 +111,7 @@ namespace SolreNo.UI.Stampa
                         List<string> exLstSheetNames = new List<string>();
                         try
                         {
-                            exLstSheetNames = ((Object[])exEpH_StartExportEventArgs.EpH_DODATNI_PODACI)[1] as List<string>;
+                            exLstSheetNames = ((Object[])exEpH_StartExportEventArgs.EpH_DODATNI_PODACI)[1] as List<string> ?? new List<string>();
                         }
                         catch { }
                         if (exSheetsList != null)
