@@ -398,7 +398,7 @@ namespace SolreNo.UI.Stampa
 
                                             EpH_DGV_Columns_Data columnXData = columnsDataList[countColumn];
 
-                                            imagea = ((DataGridViewImageColumn)dataGridViewRow.Cells[dataGridViewCell.OwningColumn.Name].OwningColumn).Image;
+                                            imagea = (dataGridViewRow.Cells[dataGridViewCell.OwningColumn.Name].FormattedValue as System.Drawing.Image) ?? ((DataGridViewImageColumn)dataGridViewRow.Cells[dataGridViewCell.OwningColumn.Name].OwningColumn).Image;
 
                                             int width = C1XLBook.TwipsToPixels(columnXData.COLUMN_WIDTH);
                                             int height = 20;
