@@ -24,7 +24,9 @@ namespace C1.C1Excel
     public enum FileFormat
     {
         /// <summary>Office Open XML (.xlsx); Load prepoznaje i .xls po sadrzaju.</summary>
-        OpenXml
+        OpenXml,
+        /// <summary>Excel 97-2003 (.xls).</summary>
+        Biff8
     }
 
     public class C1XLBook : IDisposable

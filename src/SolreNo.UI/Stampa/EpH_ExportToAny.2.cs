@@ -24,6 +24,8 @@ namespace SolreNo.UI.Stampa
             {
                 DataTable tbl1 = new DataTable();
                 DataTable tbl_temp = new DataTable();
+                bool import_uspesan = true;
+                string import_poruka = "";
 
                 C1XLBook xlbook = new C1XLBook();
                 xlbook.CompatibilityMode = CompatibilityMode.Excel2007;
@@ -41,7 +43,7 @@ namespace SolreNo.UI.Stampa
 
                 if (ToolStripMenu)
                 {
-                    xlbook.Load(openFileDialog1.FileName, C1.C1Excel.FileFormat.OpenXml, true);
+                    xlbook.Load(openFileDialog1.FileName, openFileDialog1.FileName.EndsWith(".xls", StringComparison.OrdinalIgnoreCase) ? C1.C1Excel.FileFormat.Biff8 : C1.C1Excel.FileFormat.OpenXml, true);
                     tbl_temp.TableName = "Table1";
                     try
                     {
@@ -107,11 +109,12 @@ namespace SolreNo.UI.Stampa
                     }
 
                 }
-                catch
+                catch (Exception ex)
                 {
-
+                    import_uspesan = false;
+                    import_poruka = ex.Message;
                 }
-                OnEpH_StopExport(new object(), new EpH_StopExportEventArgs(true, ""));
+                OnEpH_StopExport(new object(), new EpH_StopExportEventArgs(true, "", !import_uspesan, import_poruka));
                 return tbl1;
             }
         }
