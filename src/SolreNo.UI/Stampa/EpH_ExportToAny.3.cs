@@ -506,7 +506,7 @@ namespace SolreNo.UI.Stampa
                                             try
                                             {
                                                 EpH_DGV_Columns_Data lDGVGVC = lclGVC[columnIndex];
-                                                lImageItem = ((DataGridViewImageColumn)row.Cells[cell.OwningColumn.Name].OwningColumn).Image;
+                                                lImageItem = (row.Cells[cell.OwningColumn.Name].FormattedValue as Image) ?? ((DataGridViewImageColumn)row.Cells[cell.OwningColumn.Name].OwningColumn).Image;
 
                                                 Int32 maxImageWidth = C1XLBook.TwipsToPixels(lDGVGVC.COLUMN_WIDTH);
                                                 Int32 maxImageHeight = 20;
@@ -832,7 +832,7 @@ namespace SolreNo.UI.Stampa
 
                                     try
                                     {
-                                        actualHeadersCount = lclGVC.OfType<EpH_DGV_Columns_Data>().ToList().Where(me => me.COLUMN_HEADER_TEXT != "").ToList().Count();
+                                        actualHeadersCount = lclGVC.OfType<EpH_DGV_Columns_Data>().ToList().Where(me => me.Column_ID <= columnIndex && me.CollapseExpandBox).ToList().Count();
                                     }
                                     catch { }
 
