@@ -239,7 +239,7 @@ namespace SolreNo.UI.Stampa
                                                         break;
                                                 }
 
-                                                sheet[g, aggItem.INDEX].Style = group_aggregation_row_style;
+                                                sheet[g, aggItem.INDEX].Style = group_aggregation_row_style.Clone();
                                                 sheet[g, aggItem.INDEX].Value = totalSum;
                                             }
                                         }
@@ -828,7 +828,7 @@ namespace SolreNo.UI.Stampa
 
                                 sheet[2, 0].Value = Setuj.pMestoAktivnogPreduzeca;
                                 sheet[2, 0].Style = EpH_C1_Helper.EpH_StylesUNI.ST_HEADER_0;
-                                h += 2;
+                                h += 4;
                             }
 
                             sheet[h, 0].Value = nazivDokumenta.EpH_ToUpperFirstLetter();
