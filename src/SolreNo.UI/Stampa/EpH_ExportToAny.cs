@@ -370,7 +370,7 @@ namespace SolreNo.UI.Stampa
                                         try
                                         {
                                             EpH_DGV_Columns_Data curCol = LV_COLUMNS_DATA[cnt];
-                                            imgValue = ((DataGridViewImageColumn)dgvr.Cells[dgvc.OwningColumn.Name].OwningColumn).Image;
+                                            imgValue = dgvc.FormattedValue as Image ?? ((DataGridViewImageColumn)dgvr.Cells[dgvc.OwningColumn.Name].OwningColumn).Image;
                                             int imageWidth = C1XLBook.TwipsToPixels((double)curCol.COLUMN_WIDTH);
                                             int imageHeight = 20;
                                             int createdWidth = 0;
