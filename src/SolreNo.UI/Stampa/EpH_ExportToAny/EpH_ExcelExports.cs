@@ -604,7 +604,7 @@ namespace SolreNo.UI.Stampa
                                             {
                                                 // odredjivanje promenljivih kao kod ostalih exporta da bi se dobili slicni rezultati od excel-a
                                                 EpH_DGV_Columns_Data ED = COLUMNS_DATA[columnIndex];
-                                                slika = (System.Drawing.Image)((DataGridViewImageColumn)row.Cells[cell.OwningColumn.Name].OwningColumn).Image;
+                                                slika = (row.Cells[cell.OwningColumn.Name].FormattedValue as System.Drawing.Image) ?? ((DataGridViewImageColumn)row.Cells[cell.OwningColumn.Name].OwningColumn).Image;
 
                                                 int actualWidth = C1.C1Excel.C1XLBook.TwipsToPixels(ED.COLUMN_WIDTH);
 
@@ -921,7 +921,7 @@ namespace SolreNo.UI.Stampa
                                 try
                                 {
                                     // 22.12.2022.                                    
-                                    I_POMOCNI_IndexListe = COLUMNS_DATA.OfType<EpH_DGV_Columns_Data>().ToList().Where(a => !a.DataPropertyName.ToLower().ToString().Contains("grouping".ToLower())
+                                    I_POMOCNI_IndexListe = COLUMNS_DATA.OfType<EpH_DGV_Columns_Data>().ToList().Where(a => a.Column_ID <= columnIndex && a.CollapseExpandBox && !a.DataPropertyName.ToLower().ToString().Contains("grouping".ToLower())
                                         && !a.DataPropertyName.ToLower().ToString().Contains("group".ToLower()) &&
                                         !a.DataPropertyName.ToLower().ToString().Contains("expand".ToLower()) &&
                                         !a.DataPropertyName.ToLower().ToString().Contains("visible".ToLower())).Count();
