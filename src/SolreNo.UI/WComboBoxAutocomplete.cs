@@ -108,7 +108,16 @@ namespace SolreNo.UI
                 try
                 {
                     Isfiltriraj(value);
-                    if (TrenutneStavke.Rows.Count > 0) TextEditor.Text = TrenutneStavke.Rows[0][1].ToString();
+                    int k = 0;
+                    for (int i = 0; i < TrenutneStavke.Rows.Count; i++)
+                    {
+                        if (TrenutneStavke.Rows[i][1].ToString() == value) { k = i; break; }
+                    }
+                    if (TrenutneStavke.Rows.Count > 0)
+                    {
+                        TextEditor.Text = TrenutneStavke.Rows[k][1].ToString();
+                        DropDownList.SelectedIndex = k;
+                    }
                 }
                 catch { }
             }
@@ -145,7 +154,7 @@ namespace SolreNo.UI
             {
                 try
                 {
-                    int id = Convert.ToInt32(TrenutneStavke.Rows[0][0]);
+                    int id = Convert.ToInt32(TrenutneStavke.Rows[DropDownList.SelectedIndex][0]);
                     for (int i = 0; i < xDataSource.Rows.Count; i++)
                     {
                         if (Convert.ToInt32(xDataSource.Rows[i][0]) == id)
