@@ -884,6 +884,7 @@ namespace SolreNo.UI.Stampa
                                 popO = popZ[2].ToLower().Trim().Equals("os") ? BibliotekaKlasa.EpExtendedMethodes.EpH_ToUpperFirstLetter("OPŠTA STOPA".ToLower()) : BibliotekaKlasa.EpExtendedMethodes.EpH_ToUpperFirstLetter("POSEBNA STOPA".ToLower());
                                 popR = popZ[3].ToLower().Trim().Equals("osn") ? "Osnovica" : "PDV";
                                 sheet1[12, sheetColumnStart].Value = popS;
+                                mojMergaj01 = null;
                                 if (sheetColumnStart == 30 || sheetColumnStart == 34 || sheetColumnStart == 38 || sheetColumnStart == 42 || sheetColumnStart == 46 || sheetColumnStart == 50 || sheetColumnStart == 54 || sheetColumnStart == 58)
                                 {
                                     mojMergaj01 = new C1.C1Excel.XLCellRange(12, 12, sheetColumnStart, sheetColumnStart + 3);
@@ -892,10 +893,13 @@ namespace SolreNo.UI.Stampa
                                 {
                                     mojMergaj01 = new C1.C1Excel.XLCellRange(12, 12, sheetColumnStart, sheetColumnStart + 1);
                                 }
-                                sheet1.MergedCells.Add(mojMergaj01);
-                                for (temp = mojMergaj01.ColumnFrom; temp <= mojMergaj01.ColumnTo; temp++)
+                                if (mojMergaj01 != null)
                                 {
-                                    sheet1[12, temp].Style = headerStyle1_2_1;
+                                    sheet1.MergedCells.Add(mojMergaj01);
+                                    for (temp = mojMergaj01.ColumnFrom; temp <= mojMergaj01.ColumnTo; temp++)
+                                    {
+                                        sheet1[12, temp].Style = headerStyle1_2_1;
+                                    }
                                 }
 
                                 if (sheetColumnStart < 62)
@@ -1065,7 +1069,7 @@ namespace SolreNo.UI.Stampa
                                     popR = popZ[3].ToLower().Trim().Equals("osn") ? "Osnovica" : "PDV";
 
                                     sheet1[12, sheetColumnStart].Value = popS;
-
+                                    mojMergaj01 = null;
                                     if (sheetColumnStart == 114 || sheetColumnStart == 118 || sheetColumnStart == 122 || sheetColumnStart == 126 || sheetColumnStart == 130 || sheetColumnStart == 136 )
                                     {
                                         mojMergaj01 = new C1.C1Excel.XLCellRange(12, 12, sheetColumnStart, sheetColumnStart + 3);
@@ -1074,12 +1078,13 @@ namespace SolreNo.UI.Stampa
                                     { 
                                         mojMergaj01 = new C1.C1Excel.XLCellRange(12, 12, sheetColumnStart, sheetColumnStart + 1);
                                     }
-                                    
-                                    sheet1.MergedCells.Add(mojMergaj01);
-
-                                    for (temp = mojMergaj01.ColumnFrom; temp <= mojMergaj01.ColumnTo; temp++)
+                                    if (mojMergaj01 != null)
                                     {
-                                        sheet1[12, temp].Style = headerStyle1_2_1;
+                                        sheet1.MergedCells.Add(mojMergaj01);
+                                        for (temp = mojMergaj01.ColumnFrom; temp <= mojMergaj01.ColumnTo; temp++)
+                                        {
+                                            sheet1[12, temp].Style = headerStyle1_2_1;
+                                        }
                                     }
 
                                     if ((sheetColumnStart < 134 || ( sheetColumnStart >= 136 && sheetColumnStart <= 139)))
