@@ -136,6 +136,7 @@ namespace SolreNo.UI.Stampa
 
 
                     }
+                    if (Details == null || Details.Rows.Count == 0) totalRows++;
                 }
             }
 
@@ -502,6 +503,7 @@ namespace SolreNo.UI.Stampa
 
 
                     }
+                    if (Details == null || Details.Rows.Count == 0) totalRows++;
                 }
             }
 
