@@ -337,7 +337,8 @@ namespace SolreNo.UI.Stampa
                                 }
                                 catch (Exception ex)
                                 {
-                                    string poru = ex.Message;
+                                    PorukaDlg.PrikaziGresku(ex.Message);
+                                    return false;
                                 }
                             }
                             _last_EXPORT_ID = _EXPORT_ID;
@@ -416,7 +417,7 @@ namespace SolreNo.UI.Stampa
                                             if (row.Cells[i].OwningColumn.DataPropertyName.ToLower().StartsWith("vrednost"))
                                             {
                                                 var nazivZaVrstuHeader = row.Cells[i].OwningColumn.DataPropertyName.ToLower() + "_lex";
-                                                name = BazneFunkcije.bfMojCaption(((System.Data.DataView)DGV.DataSource).Table.Rows[row.Index][nazivZaVrstuHeader].ToString());
+                                                name = BazneFunkcije.bfMojCaption(((System.Data.DataView)DGV.DataSource)[row.Index][nazivZaVrstuHeader].ToString());
                                                 if (_last_Row_Number < 0)
                                                 {
                                                     if (!name.EpH_IsNullOrWhiteSpace())
@@ -427,7 +428,7 @@ namespace SolreNo.UI.Stampa
                                             }
                                         }
                                         catch { }
-                                        if (_last_Row_Number >0)
+                                        if (_last_Row_Number > 0 && _last_Row_Number == i && PopisIndex >= 0 && PopisIndex < _last_Row_Number)
 
                                         {
                                             mergeRange= new XLCellRange(current_row_num, current_row_num, PopisIndex, _last_Row_Number - 1);
@@ -459,7 +460,7 @@ namespace SolreNo.UI.Stampa
                                                 string value = "";
                                                 try
                                                 {
-                                                    value = ((System.Data.DataView)DGV.DataSource).Table.Rows[row.Index][nazivZaVrstuHeader].ToString();
+                                                    value = ((System.Data.DataView)DGV.DataSource)[row.Index][nazivZaVrstuHeader].ToString();
                                                 }
                                                 catch
                                                 {
@@ -513,7 +514,7 @@ namespace SolreNo.UI.Stampa
                                             string value = "";
                                             try
                                             {
-                                                value = ((System.Data.DataView)DGV.DataSource).Table.Rows[row.Index][nazivZaVrstuHeader].ToString();
+                                                value = ((System.Data.DataView)DGV.DataSource)[row.Index][nazivZaVrstuHeader].ToString();
                                             }
                                             catch { }
                                             if (_last_Row_Number < 0)
@@ -663,7 +664,7 @@ namespace SolreNo.UI.Stampa
 
 
 
-                                    if (_last_Row_Number > 0)
+                                    if (_last_Row_Number > 0 && _last_Row_Number == cell.OwningColumn.Index && PopisIndex >= 0 && PopisIndex < _last_Row_Number)
                                     {
                                         mergeRange = new XLCellRange(current_row_num, current_row_num, PopisIndex, _last_Row_Number - 1);
                                         sheet.MergedCells.Add(mergeRange);
