@@ -107,6 +107,8 @@ namespace SolreNo.UI.Stampa
 
                         if (p_MultiSheets != null)
                         {
+                            try
+                            {
                             foreach (EpH_MultiSheetObject msliReport in p_MultiSheets)
                             {
                                 var newEpH_COLUMNS_DATA = EpExtendedMethodes.EpH_DeepClone(EpH_event_args.EpH_COLUMNS_DATA);
@@ -1009,9 +1011,12 @@ namespace SolreNo.UI.Stampa
                                 }
                             }
 
-                            EpH_event_args.EpH_DGV.DataSource = SourceData;
-
                             ExportResult = true;
+                            }
+                            finally
+                            {
+                                EpH_event_args.EpH_DGV.DataSource = SourceData;
+                            }
                         }
                     }
                     catch (Exception ex)
