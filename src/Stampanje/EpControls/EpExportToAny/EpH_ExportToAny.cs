@@ -468,7 +468,7 @@ namespace SolreNo.UI.Stampa
                                                     EpH_DGV_Columns_Data lColData = seofc[l_ColIndex];
 
 
-                                                        img = ((DataGridViewImageColumn)l_DGVRow.Cells[cel.OwningColumn.Name].OwningColumn).Image;
+                                                        img = (l_DGVRow.Cells[cel.OwningColumn.Name].FormattedValue as Image) ?? ((DataGridViewImageColumn)l_DGVRow.Cells[cel.OwningColumn.Name].OwningColumn).Image;
                                                         int w = C1XLBook.TwipsToPixels(lColData.COLUMN_WIDTH);
                                                         int h = 20;
                                                         int orgW = 0, orgH = 0;
