@@ -393,7 +393,7 @@ namespace SolreNo.UI.Controls.WConsult
         {
             if (!this.DesignMode)
             {
-                FormatirajGrid(SIRINA - this.Width);
+                if (dsMultiSelect != null && dsMultiSelect.GridColumnStyles.Contains(kDatumOd)) FormatirajGridPetKolona(SIRINA - this.Width); else FormatirajGrid(SIRINA - this.Width);
             }
 
             cbModel.Left = (this.Width - cbModel.Width) / 2;
@@ -920,10 +920,14 @@ namespace SolreNo.UI.Controls.WConsult
             if (BazneKlase.Setuj.pParametar5 == "")
             {
                 labOpis.Text = OpisCb;
-                gbOkvir.Height -= visina;
-                dgMultiSelect.Height -= visinaGrid;
-                this.Height -= visina;
-                FormatirajGridPetKolona(SIRINA - this.Width);
+                dgMultiSelect.Visible = false;
+                if (dgMultiSelect.Height >= visinaGrid)
+                {
+                    gbOkvir.Height -= visina;
+                    dgMultiSelect.Height -= visinaGrid;
+                    this.Height -= visina;
+                }
+                FormatirajGrid(SIRINA - this.Width);
                 this.Parent.Invalidate(true);
             }
             else
