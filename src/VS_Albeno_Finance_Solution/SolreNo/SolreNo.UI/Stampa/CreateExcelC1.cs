@@ -522,7 +522,7 @@ namespace SolreNo.UI.Stampa
 
                                 Size sz = System.Drawing.Size.Ceiling(gx.MeasureString(text + "XX", f));
 
-                                w = columnWidths[c];
+                                w = Math.Max(w, columnWidths[c]);
 
                                 if (sz.Width > w) w = sz.Width;
                             }
