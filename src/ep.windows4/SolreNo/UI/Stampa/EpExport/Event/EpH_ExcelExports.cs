@@ -267,7 +267,7 @@ namespace SolreNo.UI.Stampa
                                             {
                                                 string columnName = row.Cells[colIdxA].OwningColumn.DataPropertyName.ToLower() + "_lex";
 
-                                                headertext = BazneFunkcije.bfMojCaption(((DataView)this.DGV.DataSource).Table.Rows[row.Index][columnName].ToString());
+                                                headertext = BazneFunkcije.bfMojCaption(((DataView)this.DGV.DataSource)[row.Index][columnName].ToString());
 
                                                 if(indexKolonaVrednost < 0)
                                                 {
@@ -282,7 +282,7 @@ namespace SolreNo.UI.Stampa
                                         {
                                         }
 
-                                        if(indexKolonaVrednost > 0)
+                                        if(indexKolonaVrednost == colIdxA && indexKolonaPIB >= 0)
                                         {
                                             XLCellRange rangeVrednost = new XLCellRange(RowIndex2, RowIndex2, indexKolonaPIB, indexKolonaVrednost - 1);
                                             xlSheet.MergedCells.Add(rangeVrednost);
@@ -317,7 +317,7 @@ namespace SolreNo.UI.Stampa
                                                 string headertext = "";
                                                 try
                                                 {
-                                                    headertext = ((DataView)this.DGV.DataSource).Table.Rows[row.Index][columnName].ToString();
+                                                    headertext = ((DataView)this.DGV.DataSource)[row.Index][columnName].ToString();
                                                 }
                                                 catch { }
 
@@ -381,7 +381,7 @@ namespace SolreNo.UI.Stampa
                                             string headertext = "";
                                             try 
                                             {
-                                                headertext = ((DataView)this.DGV.DataSource).Table.Rows[row.Index][columnName].ToString();
+                                                headertext = ((DataView)this.DGV.DataSource)[row.Index][columnName].ToString();
                                             }
                                             catch { }
 
@@ -389,7 +389,7 @@ namespace SolreNo.UI.Stampa
                                             {
                                                 if (!headertext.EpH_IsNullOrWhiteSpace())
                                                 {
-                                                    indexKolonaVrednost = cell.OwningColumn.Index;
+                                                    indexKolonaVrednost = colIdx;
                                                 }
                                             }
                                         }
@@ -561,7 +561,7 @@ namespace SolreNo.UI.Stampa
                                     }
                                     #endregion
 
-                                    if (indexKolonaVrednost > 0)
+                                    if (indexKolonaVrednost == colIdx && indexKolonaPIB >= 0)
                                     {
                                         XLCellRange range = new XLCellRange(RowIndex2, RowIndex2, indexKolonaPIB, indexKolonaVrednost - 1);
                                         xlSheet.MergedCells.Add(range);
