@@ -85,7 +85,7 @@ namespace SolreNo.UI.Stampa
                                   ess.EpH_DGV.Columns.Cast<DataGridViewColumn>()
                                    .Where(p => p.Visible == true);
                                 sb.AppendLine(String.Join(ess.EpH_CSV_Separator,
-                                   headers.Select(column => EpExtendedMethodes.EpH_IsNullOrWhiteSpace(column.HeaderText) ? "" : column.HeaderText).ToArray()));
+                                   headers.Select(column => EpH_CsvEscape(EpExtendedMethodes.EpH_IsNullOrWhiteSpace(column.HeaderText) ? "" : column.HeaderText, ess.EpH_CSV_Separator)).ToArray()));
 
                                 foreach (DataGridViewRow row in ess.EpH_DGV.Rows)
                                 {
@@ -95,9 +95,9 @@ namespace SolreNo.UI.Stampa
 
 
                                     sb.AppendLine(String.Join(ess.EpH_CSV_Separator,
-                                       cells.Select(cell =>
+                                       cells.Select(cell => EpH_CsvEscape(
                                                               cell.Value == null
-                                                              ? "" : cell.Value + "").ToArray()));
+                                                              ? "" : cell.Value + "", ess.EpH_CSV_Separator)).ToArray()));
                                 }
 
                                 File.WriteAllText(fgv_sto_god.FileName, sb.ToString(), System.Text.Encoding.UTF8);
@@ -118,6 +118,15 @@ namespace SolreNo.UI.Stampa
                     return is_Kompajlirano;
                 }
                 #endregion EpH_ExportCSV_UNI_DGV()
+
+                internal static string EpH_CsvEscape(string value, string separator)
+                {
+                    if (value.Contains(separator) || value.Contains("\"") || value.Contains("\r") || value.Contains("\n"))
+                    {
+                        return "\"" + value.Replace("\"", "\"\"") + "\"";
+                    }
+                    return value;
+                }
 
                 #region DGV
 
@@ -316,7 +325,7 @@ namespace SolreNo.UI.Stampa
                                   ess.EpH_DGV.Columns.Cast<DataGridViewColumn>()
                                    .Where(p => p.Visible == true);
                                 sb.AppendLine(String.Join(ess.EpH_TxT_Separator,
-                                   headers.Select(column => EpExtendedMethodes.EpH_IsNullOrWhiteSpace(column.HeaderText) ? "" : column.HeaderText).ToArray()));
+                                   headers.Select(column => EpH_CSVExports.EpH_CsvEscape(EpExtendedMethodes.EpH_IsNullOrWhiteSpace(column.HeaderText) ? "" : column.HeaderText, ess.EpH_TxT_Separator)).ToArray()));
 
                                 foreach (DataGridViewRow row in ess.EpH_DGV.Rows)
                                 {
@@ -326,9 +335,9 @@ namespace SolreNo.UI.Stampa
 
 
                                     sb.AppendLine(String.Join(ess.EpH_TxT_Separator,
-                                       cells.Select(cell =>
+                                       cells.Select(cell => EpH_CSVExports.EpH_CsvEscape(
                                                               cell.Value == null
-                                                              ? "" : cell.Value + "").ToArray()));
+                                                              ? "" : cell.Value + "", ess.EpH_TxT_Separator)).ToArray()));
                                 }
 
                                 File.WriteAllText(fgv_sto_god.FileName, sb.ToString(), System.Text.Encoding.UTF8);
@@ -521,7 +530,7 @@ namespace SolreNo.UI.Stampa
                                     }
                                 }
                                 DataSet ds = new DataSet();
-                                DataTable dt = new DataTable();
+                                DataTable dt = null;
                                 DataTable dtn = new DataTable();
 
                                 if (DGV.DataSource != null)
@@ -580,11 +589,12 @@ namespace SolreNo.UI.Stampa
                                                   return p.DataPropertyName;
                                               });
                                             dtn = dt.DefaultView.ToTable(
-                                                                        true,
+                                                                        false,
                                                                         columnNames.ToArray()).Copy();
                                         }
                                         catch
                                         {
+                                            throw;
                                         }
                                         ds.Tables.Add(dtn);
                                         ds.WriteXml(fgv_sto_god.FileName);
