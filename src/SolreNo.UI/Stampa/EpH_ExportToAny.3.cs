@@ -49,7 +49,7 @@ namespace SolreNo.UI.Stampa
                     List<string> ltabNames = new List<string>();
                     try
                     {
-                        ltabNames = ((object[])SEEA.EpH_DODATNI_PODACI)[1] as List<string>;
+                        ltabNames = ((object[])SEEA.EpH_DODATNI_PODACI)[1] as List<string> ?? new List<string>();
                     }
                     catch { }
                     if (ldgv != null)

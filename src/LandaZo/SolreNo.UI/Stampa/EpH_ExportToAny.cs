@@ -44,7 +44,7 @@ namespace SolreNo.UI.Stampa
                     List<string> EpH_SheetNameList = new List<string>();
                     try
                     {
-                        EpH_SheetNameList = ((object[])EpH_StartExportEventArgs.EpH_DODATNI_PODACI)[1] as List<string>;
+                        EpH_SheetNameList = ((object[])EpH_StartExportEventArgs.EpH_DODATNI_PODACI)[1] as List<string> ?? new List<string>();
                     }
                     catch
                     {

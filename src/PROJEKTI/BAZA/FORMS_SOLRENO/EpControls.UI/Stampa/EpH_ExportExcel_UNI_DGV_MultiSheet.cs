@@ -81,7 +81,7 @@ namespace SolreNo.UI.Stampa
                     List<string> vSheetNameList = new List<string>();
                     try
                     {
-                        vSheetNameList = (mStartExportEventArgs.EpH_DODATNI_PODACI as object[])[1] as List<string>;
+                        vSheetNameList = (mStartExportEventArgs.EpH_DODATNI_PODACI as object[])[1] as List<string> ?? new List<string>();
                     }
                     catch { }
 

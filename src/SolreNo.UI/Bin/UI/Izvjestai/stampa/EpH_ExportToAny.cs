@@ -39,7 +39,7 @@ namespace SolreNo.UI.Stampa {
                     var dodatniPodaci = ((object[])c.EpH_DODATNI_PODACI)[0] as EpH_MultiSheetList;
                     List<string> lstSheetNames = new List<string>();
                     try {
-                        lstSheetNames = ((object[])c.EpH_DODATNI_PODACI)[1] as List<string>;
+                        lstSheetNames = ((object[])c.EpH_DODATNI_PODACI)[1] as List<string> ?? new List<string>();
                     } catch { }
                     if (dodatniPodaci != null) {
                         foreach (EpH_MultiSheetObject item in dodatniPodaci) {
