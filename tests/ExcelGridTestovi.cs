@@ -319,6 +319,19 @@ namespace SolreNo.UI.Tests
         }
 
         [Fact]
+        public void MSL_RedGrupeIzKoloneGrupisanja_PostajeNaslovGrupe()
+        {
+            var dgv = Grid();
+            var l = KrozDijalog(dgv, x => x.EpH_ExportExcel_UNI_DGV_MSL(), e =>
+            {
+                e.EpH_DODATNI_PODACI = AktivniNeaktivni(dgv);
+                e.EpH_GROUP_ROW_ITEM_LIST = new EpH_DGV_GroupedRowsItemList { GROUPING_COLUMN_NAME = "Tip" };
+                e.EpH_GROUP_ROW_ITEM_LIST.Add(new EpH_DGV_GroupedRowItem { GROUP_INDEX = 2, GROUPED_COLUMN_NAME = "Naziv", HEADER_TEXT = "Grupa" });
+            });
+            Assert.Equal(new[] { "Hleb", "Grupa : Sir" }, new[] { T(l[0], 8, 1), T(l[0], 9, 0) });
+        }
+
+        [Fact]
         public void MSL_RAW_ListPoGrupiRedova()
         {
             var dgv = Grid();
