@@ -89,8 +89,10 @@ namespace SolreNo.UI.Tests
         [Fact]
         public void CsvExport_UpisujeVidljiveKoloneSaZadatimSeparatorom()
         {
+            var dt = Artikli();
+            dt.Rows[1]["naziv"] = "Mleko; 2,8% \"Z\"";
             var x = new EpH_ExportToAny.EpH_CSVExports();
-            x.SetCurentExport(EpH_ExportType.GridExport, "CSV", Grid(Artikli()), folder);
+            x.SetCurentExport(EpH_ExportType.GridExport, "CSV", Grid(dt), folder);
             x.EpH_StartExport += (s, e) => { e.EpH_FILE_NAME = "Artikli"; e.EpH_CSV_Separator = ";"; };
             EpH_StopExportEventArgs kraj = null;
             x.EpH_StopExport += (s, e) => kraj = e;
@@ -100,7 +102,7 @@ namespace SolreNo.UI.Tests
 
             Assert.True(ok);
             Assert.False(kraj.EpH_Cancel);
-            Assert.Equal(new[] { "Šifra;naziv;cena", "1;Hleb;65.5", "2;Mleko;120" }, File.ReadAllLines(Fajl("artikli.csv")));
+            Assert.Equal(new[] { "Šifra;naziv;cena", "1;Hleb;65.5", "2;\"Mleko; 2,8% \"\"Z\"\"\";120" }, File.ReadAllLines(Fajl("artikli.csv")));
         }
 
         [Fact]
