@@ -100,6 +100,9 @@ namespace SolreNo.UI.Tests
 
                 combo.IzabranPodatak = "sub";
                 Assert.Equal(4, combo.IdIzabranogPodatka);
+                Assert.True(combo.AddItem("Sad"));
+                combo.IzabranPodatak = "Sad";
+                Assert.Equal(12, combo.IdIzabranogPodatka);
 
                 // set koji nema kolone id (int) i podatak (string) se ne prihvata
                 var los = new DataTable();
@@ -125,6 +128,14 @@ namespace SolreNo.UI.Tests
             {
                 datum.DateValue = new DateTime(2024, 3, 15);
                 Assert.Equal(new DateTime(2024, 3, 15), datum.DateValue);
+                // mesec se kuca cifru po cifru: 1 pa 3 ne daje mesec 13, pa kucanje dana ne puca
+                var kucaj = typeof(Control).GetMethod("OnKeyPress", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+                datum.DateValue = new DateTime(2024, 1, 15);
+                datum.SelectionStart = 0;
+                foreach (char c in "13") kucaj.Invoke(datum, new object[] { new KeyPressEventArgs(c) });
+                datum.SelectionStart = 3;
+                kucaj.Invoke(datum, new object[] { new KeyPressEventArgs('2') });
+                Assert.Equal(new DateTime(2024, 10, 25), datum.DateValue);
                 datum.Text = "";
                 Assert.Null(datum.DateValue);
 
@@ -283,6 +294,12 @@ namespace SolreNo.UI.Tests
                 st.StaticTableID = 999;
                 Assert.Throws<IndexOutOfRangeException>(() => st.zzReload());
                 Assert.Equal(new[] { "Greška: " + BazneFunkcije.dajTextPoruke("2") }, d.Poruke);
+
+                // kontrola cija tabela nema stavki se ipak ucitava do kraja
+                var prazna = new WStaticItems { StaticTableID = 999 };
+                using (Prikazi(prazna))
+                    Assert.Equal(ComboBoxStyle.DropDownList, Dijalozi.Svi(prazna).OfType<ComboBox>().Single().DropDownStyle);
+                Assert.Equal(2, d.Poruke.Count);
             }
         }
 
@@ -374,6 +391,15 @@ namespace SolreNo.UI.Tests
 
                 Assert.Equal(2, d.Poruke.Count);
                 Assert.Contains(BazneFunkcije.dajTextPoruke("3954"), d.Poruke[1]);
+
+                // procedura koja ne postoji ne ostavlja otvorenu konekciju: sledeca sifra donosi naziv
+                k.SPGetData = "sp_Nepostojeca";
+                k.wEditBox1.Text = "1001";
+                f.ValidateChildren();
+                k.SPGetData = "sp_VratiKonsultPodatak";
+                k.wEditBox1.Text = "1001";
+                Assert.True(f.ValidateChildren());
+                Assert.Equal("Šećer kristal 1kg", k.Naziv);
             }
         }
 
