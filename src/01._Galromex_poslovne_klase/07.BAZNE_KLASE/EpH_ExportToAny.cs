@@ -342,7 +342,7 @@ namespace SolreNo.UI.Stampa
                                                         break;
                                                 }
 
-                                                sheet[rbStartDataGrid, xAggregation.INDEX].Style = st;
+                                                sheet[rbStartDataGrid, xAggregation.INDEX].Style = st.Clone();
 
                                                 sheet[rbStartDataGrid, xAggregation.INDEX].Value = exportVal;
                                             }

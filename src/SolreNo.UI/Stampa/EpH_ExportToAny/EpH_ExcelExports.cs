@@ -241,7 +241,7 @@ namespace SolreNo.UI.Stampa
                                                 }
 
                                                 // 09.01.2021.  
-                                                _sheet[I_RED_TEKUCI, item.INDEX].Style = STIL;
+                                                _sheet[I_RED_TEKUCI, item.INDEX].Style = STIL.Clone();
                                                 _sheet[I_RED_TEKUCI, item.INDEX].Value = DGVcellFormattedValue;
                                             }
                                         }
