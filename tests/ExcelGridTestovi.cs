@@ -246,6 +246,9 @@ namespace SolreNo.UI.Tests
             Assert.Equal(new[] { "3", "Sir", "980.25", "✔", "2" }, Red(s, 9, 5));
             Assert.Equal("Potpis", T(s, 12, 0));
             Assert.True(s.PrintSetup.Landscape);
+
+            // bez posebnog zaglavlja: podaci firme, pa naslov iznad redova zaglavlja
+            ProveriIzvestaj(KrozDijalog(Grid(), x => x.EpH_ExportExcel_UNI_DGV_CUSTOM()).Single());
         }
 
         [Fact]
