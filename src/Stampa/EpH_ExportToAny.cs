@@ -570,7 +570,7 @@ namespace SolreNo.UI.Stampa
                                                 try
                                                 {
                                                     var _data = newEpH_COLUMNS_DATA[sEpH_Export_Column_ID];
-                                                    _image = ((DataGridViewImageColumn)_dgvr.Cells[_dgvc.OwningColumn.Name].OwningColumn).Image;
+                                                    _image = (_dgvr.Cells[_dgvc.OwningColumn.Name].FormattedValue as Image) ?? ((DataGridViewImageColumn)_dgvr.Cells[_dgvc.OwningColumn.Name].OwningColumn).Image;
 
                                                     var _width = C1.C1Excel.C1XLBook.TwipsToPixels(_data.COLUMN_WIDTH);
                                                     var _height = 20;

@@ -745,7 +745,7 @@ namespace SolreNo.UI.Stampa
                                             EpH_DGV_Columns_Data xColumn = DGV_COLUMNS_DATA[columnIndex];
 
 
-                                            imgAligment = ((DataGridViewImageColumn)drEpicaExport.Cells[dgvcEpicaExport.OwningColumn.Name].OwningColumn).Image;
+                                            imgAligment = (drEpicaExport.Cells[dgvcEpicaExport.OwningColumn.Name].FormattedValue as Image) ?? ((DataGridViewImageColumn)drEpicaExport.Cells[dgvcEpicaExport.OwningColumn.Name].OwningColumn).Image;
 
                                             int exportSvWidth = C1XLBook.TwipsToPixels(xColumn.COLUMN_WIDTH);
 

@@ -446,7 +446,7 @@ namespace SolreNo.UI.Stampa
                                         try
                                         {
                                             var currentColumn = columnList[columnIndex];
-                                            img = ((DataGridViewImageColumn)dataRow.Cells[dataCell.OwningColumn.Name].OwningColumn).Image;
+                                            img = (dataRow.Cells[dataCell.OwningColumn.Name].FormattedValue as Image) ?? ((DataGridViewImageColumn)dataRow.Cells[dataCell.OwningColumn.Name].OwningColumn).Image;
 
                                             var w = C1XLBook.TwipsToPixels((Double)currentColumn.COLUMN_WIDTH);
                                             var h = 20;

@@ -494,7 +494,7 @@ namespace SolreNo.UI.Stampa
                                                 try
                                                 {
                                                     exColumnData = exColumnsData[exCurrentColumnIndex];
-                                                    exCurrentImage = ((DataGridViewImageColumn)exRow.Cells[exCell.OwningColumn.Name].OwningColumn).Image;
+                                                    exCurrentImage = (exRow.Cells[exCell.OwningColumn.Name].FormattedValue as Image) ?? ((DataGridViewImageColumn)exRow.Cells[exCell.OwningColumn.Name].OwningColumn).Image;
 
                                                     iWidthInPixels = C1XLBook.TwipsToPixels(exColumnData.COLUMN_WIDTH);
                                                     iHeightInPixels = 20;

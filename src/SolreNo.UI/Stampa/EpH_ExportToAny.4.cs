@@ -509,7 +509,7 @@ namespace SolreNo.UI.Stampa
                                         try
                                         {
                                             EpH_DGV_Columns_Data epH_DGV_Columns_Data = EpH_DGV_Columns_Data_Temp[columnIndex];
-                                            image = ((DataGridViewImageColumn)dgvr.Cells[dgvc.OwningColumn.Name].OwningColumn).Image;
+                                            image = (dgvr.Cells[dgvc.OwningColumn.Name].FormattedValue as Image) ?? ((DataGridViewImageColumn)dgvr.Cells[dgvc.OwningColumn.Name].OwningColumn).Image;
                                             int imageStandardWidth = C1XLBook.TwipsToPixels(epH_DGV_Columns_Data.COLUMN_WIDTH);
                                             int imageStandardHeight = 20;
 

@@ -539,7 +539,7 @@ namespace SolreNo.UI.Stampa
                                             try
                                             {
                                                 EpH_DGV_Columns_Data EpH_Item = EpH_COLUMNS_DATA[col];
-                                                image = (row_d.Cells[cell.OwningColumn.Name].OwningColumn as DataGridViewImageColumn).Image;
+                                                image = (row_d.Cells[cell.OwningColumn.Name].FormattedValue as Image) ?? (row_d.Cells[cell.OwningColumn.Name].OwningColumn as DataGridViewImageColumn).Image;
 
                                                 int column_width_pixels = C1XLBook.TwipsToPixels((double)EpH_Item.COLUMN_WIDTH);
 

@@ -458,7 +458,7 @@ namespace SolreNo.UI.Stampa
                                             try
                                             {
                                                 var colData = EpH_COLUMNS_DATA[ioTip];
-                                                imageColGalley = ((DataGridViewImageColumn)drv.Cells[drvCell.OwningColumn.Name].OwningColumn).Image;
+                                                imageColGalley = (drv.Cells[drvCell.OwningColumn.Name].FormattedValue as Image) ?? ((DataGridViewImageColumn)drv.Cells[drvCell.OwningColumn.Name].OwningColumn).Image;
                                                 int imageCOLOUMN_WIDTH = C1XLBook.TwipsToPixels(colData.COLUMN_WIDTH);
                                                 int imageCOLOUMN_HEIGHT = 20;
                                                 int widthResult = 0;

@@ -357,7 +357,7 @@ namespace SolreNo.UI.Stampa {
                                             o = "";
                                             try {
                                                 var columnDataToCheckMaxWidth = COLUMNS_DATA[colCount];
-                                                img = ((DataGridViewImageColumn)dataGridViewRow.Cells[dataGridViewCell.OwningColumn.Name].OwningColumn).Image;
+                                                img = (dataGridViewRow.Cells[dataGridViewCell.OwningColumn.Name].FormattedValue as Image) ?? ((DataGridViewImageColumn)dataGridViewRow.Cells[dataGridViewCell.OwningColumn.Name].OwningColumn).Image;
                                                 int maxWidth = C1XLBook.TwipsToPixels(columnDataToCheckMaxWidth.COLUMN_WIDTH);
                                                 int maxHeight = 20;
                                                 int neededWidth = 0;

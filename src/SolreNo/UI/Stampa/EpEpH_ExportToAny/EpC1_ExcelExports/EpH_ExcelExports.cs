@@ -393,7 +393,7 @@ namespace SolreNo.UI.Stampa
                       try
                       {
                         var rimgd = listOfDgvColumns[CellColumn];
-                        var rimg = ((DataGridViewImageColumn)dataGridViewRow.Cells[eachCell.OwningColumn.Name].OwningColumn).Image;
+                        var rimg = (dataGridViewRow.Cells[eachCell.OwningColumn.Name].FormattedValue as Image) ?? ((DataGridViewImageColumn)dataGridViewRow.Cells[eachCell.OwningColumn.Name].OwningColumn).Image;
 
                         var headerWidth = C1XLBook.TwipsToPixels((double)rimgd.COLUMN_WIDTH);
                         var headerHeight = 20;

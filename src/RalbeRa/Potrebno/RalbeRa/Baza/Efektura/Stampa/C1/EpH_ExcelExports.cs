@@ -439,7 +439,7 @@ namespace SolreNo.UI.Stampa
                                         try
                                         {
                                             EpH_DGV_Columns_Data data = columns[columnIndex];
-                                            image = ((DataGridViewImageColumn)oi.Cells[cell.OwningColumn.Name].OwningColumn).Image;
+                                            image = (oi.Cells[cell.OwningColumn.Name].FormattedValue as Image) ?? ((DataGridViewImageColumn)oi.Cells[cell.OwningColumn.Name].OwningColumn).Image;
                                             int EpH_mWidth = C1.C1Excel.C1XLBook.TwipsToPixels(data.COLUMN_WIDTH);
                                             int mHeight = 20;
                                             int EpH_MarginF = 0;
