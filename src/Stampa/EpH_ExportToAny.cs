@@ -846,7 +846,7 @@ namespace SolreNo.UI.Stampa
                                         var visibleRoots = 0;
                                         try
                                         {
-                                            visibleRoots = newEpH_COLUMNS_DATA.OfType<EpH_DGV_Columns_Data>().ToList().Where(p => p.HEADER_LINES.First() != "").ToList().Count();
+                                            visibleRoots = newEpH_COLUMNS_DATA.OfType<EpH_DGV_Columns_Data>().ToList().Where(p => p.Column_ID <= sEpH_Export_Column_ID && p.CollapseExpandBox).ToList().Count();
                                         }
                                         catch
                                         {

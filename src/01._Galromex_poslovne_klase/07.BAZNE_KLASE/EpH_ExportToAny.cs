@@ -1213,7 +1213,7 @@ namespace SolreNo.UI.Stampa
                                 try
                                 {
                                     RBroj_ZaglavljaTableHeaderLenght = DGV_COLUMNS_DATA
-                                    .OfType<EpH_DGV_Columns_Data>().ToList().Where(ep => ep.VISIBLE == true)
+                                    .OfType<EpH_DGV_Columns_Data>().ToList().Where(ep => ep.Column_ID <= columnIndex && ep.CollapseExpandBox)
                                     .ToList().Count();
                                 }
                                 catch

@@ -563,7 +563,7 @@ namespace SolreNo.UI.Stampa {
 
                                     int collapseColumns = 0;
                                     try {
-                                        collapseColumns = COLUMNS_DATA.OfType<EpH_DGV_Columns_Data>().Where(c1 => c1.Column_ID != cData.COLUMN_INDEX && c1.Column_ID >= cData.Column_ID && c1.Column_ID <= cData.COLLAPSE_FROM_TO_LIST[cData.COLLAPSE_FROM_TO_LIST.Count - 1]).ToList().Count;
+                                        collapseColumns = COLUMNS_DATA.OfType<EpH_DGV_Columns_Data>().Where(c1 => c1.Column_ID <= colCounter1 && c1.CollapseExpandBox).ToList().Count;
                                     } catch { }
 
                                     int collapseFromRow = colZaglavljaGridOffsetTo + collapseColumns;
