@@ -156,6 +156,26 @@ namespace SolreNo.UI.Tests
             Assert.Equal(1155.75, s.GetRow(12).GetCell(2).NumericCellValue);
         }
 
+        // kolone sa zajednickim zaglavljem ("Artikal") i kolona slika: svaki red nosi svoju sliku
+        [Fact]
+        public void UNI_DGV_ZajednickoZaglavljeISlikeRedova()
+        {
+            var dgv = Grid();
+            dgv.Columns["Naziv"].HeaderText = "Artikal\nNaziv";
+            dgv.Columns["Iznos"].HeaderText = "Artikal\nIznos";
+            dgv.Columns.Add(new DataGridViewImageColumn { Name = "Slika" });
+            foreach (DataGridViewRow r in dgv.Rows) r.Cells["Slika"].Value = new System.Drawing.Bitmap(4, 4);
+
+            var stop = Izvezi(dgv, x => x.EpH_ExportExcel_UNI_DGV(), e => { e.EpH_BezDialogaDirektnoUtempFolder = true; e.EpH_BrojRedovaZaglavlja = 2; });
+
+            var s = Listovi(stop.EpH_FILE_NAME).Single();
+            File.Delete(stop.EpH_FILE_NAME);
+            Assert.Equal(new[] { "Artikal", "Artikal" }, new[] { T(s, 7, 1), T(s, 7, 2) });
+            Assert.Equal(new[] { "Artikal\nNaziv", "Artikal\nIznos" }, new[] { T(s, 8, 1), T(s, 8, 2) });
+            Assert.Equal("Hleb", T(s, 9, 1));
+            Assert.Equal("System.Drawing.Bitmap", T(s, 9, 5));
+        }
+
         [Fact]
         public void UNI_DGVXXX_DijalogPaPitanjeOtvaranja()
         {
