@@ -466,6 +466,12 @@ namespace SolreNo.UI.Tests
                 Assert.Equal("", stop.EpH_FILE_NAME);
                 Assert.Equal(new[] { "Save As", "Informacija: " + poruka }, d.Poruke);
             }
+            // grid se posle neuspelog izvoza po filteru vraca na svoje podatke
+            var dgv = Grid();
+            object izvor = dgv.DataSource;
+            using (new Dijalozi("/proc/i8_artikli.xlsx", "OK"))
+                Izvezi(dgv, x => x.EpH_ExportExcel_UNI_DGV_MS_ROWFLT_RAW(), e => e.EpH_DODATNI_PODACI = AktivniNeaktivni(dgv), uspeh: false);
+            Assert.Same(izvor, dgv.DataSource);
         }
     }
 }
