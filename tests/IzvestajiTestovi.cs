@@ -510,14 +510,16 @@ namespace SolreNo.UI.Tests
             var dt = new DataTable("PDV");
             dt.Columns.Add("TipReda", typeof(int)); dt.Columns.Add("Naziv", typeof(string)); dt.Columns.Add("PIB", typeof(string));
             dt.Columns.Add("Vrednost1", typeof(decimal)); dt.Columns.Add("IdIzvoza", typeof(int)); dt.Columns.Add("vrednost1_lex", typeof(string));
-            dt.Rows.Add(0, "Firma A", "", 0m, 1, "");
+            // grid prikazuje sortiran pogled, redovi tabele su drugim redom
             dt.Rows.Add(1, "Naziv", "PIB", 0m, 1, "1579");
+            dt.Rows.Add(0, "Firma A", "", 0m, 1, "");
             dt.Rows.Add(2, "Kupac d.o.o.", "100200300", 1000m, 1, "");
             if (firma2 != null)
             {
                 dt.Rows.Add(0, firma2, "", 0m, 2, "");
                 dt.Rows.Add(2, "Drugi kupac", "400500600", 250m, 2, "");
             }
+            dt.DefaultView.Sort = "IdIzvoza, TipReda";
             return dt;
         }
 
@@ -571,6 +573,7 @@ namespace SolreNo.UI.Tests
                 var a = wb.GetSheet("Firma A");
                 Assert.Equal("PDV evidencija - [Firma A]", Tekst(a, 4, 0));
                 Assert.Equal(1000, Broj(a, Red(a, "Kupac d.o.o."), 3));
+                Assert.Equal("Osnovica", Tekst(a, Red(a, "Kupac d.o.o.") - 1, 3));
                 var b = wb.GetSheet("Firma B");
                 Assert.Equal("PDV evidencija - [Firma B]", Tekst(b, 4, 0));
                 Assert.Equal(250, Broj(b, Red(b, "Drugi kupac"), 3));
