@@ -361,9 +361,9 @@ namespace SolreNo.UI.Tests
             foreach (var ime in new[] { "Izlaz", "Ulaz" })
             {
                 var t = ds.Tables.Add(ime);
-                t.Columns.Add("Id", typeof(int)); t.Columns.Add("SifraOJ", typeof(string)); t.Columns.Add("NazivOJ", typeof(string));
+                t.Columns.Add("Id", typeof(int)); t.Columns.Add("SifraOJ", typeof(string)); t.Columns.Add("NazivOJ", typeof(string)); t.Columns.Add("KorisnikIzmenio", typeof(string));
                 t.Columns.Add("Broj", typeof(int)); t.Columns.Add("Datum", typeof(DateTime)); t.Columns.Add("Iznos", typeof(decimal));
-                t.Rows.Add(1, "01", "Centrala", ime == "Izlaz" ? 11 : 22, new DateTime(2024, 5, 2), 99.5m);
+                t.Rows.Add(1, "01", "Centrala", "petar", ime == "Izlaz" ? 11 : 22, new DateTime(2024, 5, 2), 99.5m);
             }
             var wb = IzvozB("Uporedni", B.EpH_ExportToExcel.EpH_EpUporedniPregledPrebacaja, e =>
             {
