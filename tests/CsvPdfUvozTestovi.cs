@@ -132,8 +132,10 @@ namespace SolreNo.UI.Tests
         [MemberData(nameof(IzvoriGrida))]
         public void XmlExport_UpisujeVidljiveKoloneTabeleIzaGrida(string vrsta, object izvor, string clan)
         {
+            var dgv = Grid(izvor, clan);
+            ((DataRowView)dgv.Rows[0].DataBoundItem).Row.Table.Rows.Add(2, "Mleko", 120m, "drugi red istih vrednosti");
             var x = new EpH_ExportToAny.EpH_XmlExports();
-            x.SetCurentExport(EpH_ExportType.GridExport, "XML", Grid(izvor, clan), folder);
+            x.SetCurentExport(EpH_ExportType.GridExport, "XML", dgv, folder);
             x.EpH_StartExport += (s, e) => e.EpH_FILE_NAME = "Artikli";
 
             bool ok;
@@ -144,7 +146,7 @@ namespace SolreNo.UI.Tests
             ds.ReadXml(Fajl(vrsta + ".xml"));
             var dt = ds.Tables[0];
             Assert.Equal(new[] { "sifra", "naziv", "cena" }, dt.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
-            Assert.Equal(new[] { "1|Hleb|65.5", "2|Mleko|120" }, dt.Rows.Cast<DataRow>().Select(r => string.Join("|", r.ItemArray)));
+            Assert.Equal(new[] { "1|Hleb|65.5", "2|Mleko|120", "2|Mleko|120" }, dt.Rows.Cast<DataRow>().Select(r => string.Join("|", r.ItemArray)));
         }
 
         [Fact]
