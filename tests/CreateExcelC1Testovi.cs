@@ -207,6 +207,16 @@ namespace SolreNo.UI.Tests
             Assert.Equal("Naziv", T(s, 2, 0));
             Assert.Equal("Hleb", T(s, 3, 0));
             Assert.True(Crveno(BojaFonta(s.Workbook, C(s, 4, 1))));
+
+            // bez redova detalja zbir ide ispod naziva kolona
+            var zbir = new DataSet();
+            zbir.Tables.Add(Kolona(1074.24m));
+            f = Fajl("open_zbir.xlsx");
+            using (new Dijalozi(f, "No"))
+                CreateExcelC1.ExportExcelOpen("Promet", false, null, Kolona("Naziv", "Iznos"), Detalji().Clone(), null, zbir, true, null, null, "Otvoren");
+            s = Citaj(f).GetSheet("Otvoren");
+            Assert.Equal("Naziv", T(s, 2, 0));
+            Assert.Equal(1074.24, N(s, 3, 0));
         }
 
         #endregion
