@@ -305,7 +305,7 @@ namespace SolreNo.UI.Tests
         {
             string templates = Path.Combine(Application.StartupPath, "Templates");
             Directory.CreateDirectory(templates);
-            string template = Path.Combine(templates, "i10_sablon.xlsx");
+            string template = Path.Combine(templates, "SolreNo_sablon.xlsx");
             using (var wb = new XSSFWorkbook())
             {
                 wb.CreateSheet("Prvi");
@@ -316,7 +316,7 @@ namespace SolreNo.UI.Tests
             try
             {
                 using (var d = new Dijalozi(f, "No"))
-                    CreateExcelC1.ExportExcel(Listovi(), false, new List<int> { 40, 40, 40 }, Color.LightGreen, "i10_sablon.xlsx", 1, 0);
+                    CreateExcelC1.ExportExcel(Listovi(), false, new List<int> { 40, 40, 40 }, Color.LightGreen, "SolreNo_sablon.xlsx", 1, 0);
             }
             finally { File.Delete(template); }
 
@@ -617,12 +617,12 @@ namespace SolreNo.UI.Tests
         {
             string folder = Path.Combine(Application.StartupPath, "EpDownload");
             Directory.CreateDirectory(folder);
-            string f = Path.Combine(folder, "i10_mail.xls");
+            string f = Path.Combine(folder, "SolreNo_mail.xls");
             string zaglavlje = null;
             bool ok;
             using (var d = new Dijalozi(null) { PriPoruci = p => zaglavlje = T(Citaj(f).GetSheetAt(0), 0, 1) })
             {
-                ok = CreateExcelC1.GenerateExcelVoidTableHeader(Detalji().Clone(), "i10_mail", GenerateExcelVoidTableHeaderStatus.GenerateForMail, 2);
+                ok = CreateExcelC1.GenerateExcelVoidTableHeader(Detalji().Clone(), "SolreNo_mail", GenerateExcelVoidTableHeaderStatus.GenerateForMail, 2);
                 Assert.True(Pita(d, "6934"));
             }
             Assert.True(ok);

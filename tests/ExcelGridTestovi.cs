@@ -15,7 +15,7 @@ namespace SolreNo.UI.Tests
     // Exporti grida u Excel (EpH_ExportToAny.EpH_ExcelExports, protokol A; staticki EpH_C1_Helper, protokol B)
     public class ExcelGridTestovi : IDisposable
     {
-        static readonly string Folder = Path.Combine(Path.GetTempPath(), "i8_excel");
+        static readonly string Folder = Path.Combine(Path.GetTempPath(), "SolreNo_excel");
         readonly Form forma = new Form { Text = "Pregled artikala" };
 
         public ExcelGridTestovi()
@@ -460,7 +460,7 @@ namespace SolreNo.UI.Tests
                 Assert.Equal(poruka, stop.EpH_Poruka);
                 Assert.Empty(d.Poruke);
             }
-            using (var d = new Dijalozi("/proc/i8_artikli.xlsx", "OK"))
+            using (var d = new Dijalozi("/proc/SolreNo_artikli.xlsx", "OK"))
             {
                 var stop = Izvezi(Grid(), x => x.EpH_ExportExcel_UNI_DGV(), uspeh: false);
                 Assert.Equal("", stop.EpH_FILE_NAME);
@@ -469,7 +469,7 @@ namespace SolreNo.UI.Tests
             // grid se posle neuspelog izvoza po filteru vraca na svoje podatke
             var dgv = Grid();
             object izvor = dgv.DataSource;
-            using (new Dijalozi("/proc/i8_artikli.xlsx", "OK"))
+            using (new Dijalozi("/proc/SolreNo_artikli.xlsx", "OK"))
                 Izvezi(dgv, x => x.EpH_ExportExcel_UNI_DGV_MS_ROWFLT_RAW(), e => e.EpH_DODATNI_PODACI = AktivniNeaktivni(dgv), uspeh: false);
             Assert.Same(izvor, dgv.DataSource);
         }

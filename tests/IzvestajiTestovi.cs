@@ -13,10 +13,10 @@ using B = SolreNo.UI.Stampa.EpH_C1_Helper;
 
 namespace SolreNo.UI.Tests
 {
-    // Imenovani izvestaji u Excel (issue 9): protokol A (EpH_ExcelExports) i protokol B (staticki EpH_C1_Helper.EpH_ExportToExcel).
+    // Imenovani izvestaji u Excel: protokol A (EpH_ExcelExports) i protokol B (staticki EpH_C1_Helper.EpH_ExportToExcel).
     public class IzvestajiTestovi
     {
-        static readonly string Folder = Path.Combine(Path.GetTempPath(), "i9_izvestaji");
+        static readonly string Folder = Path.Combine(Path.GetTempPath(), "SolreNo_izvestaji");
 
         #region Podaci
 
@@ -394,7 +394,7 @@ namespace SolreNo.UI.Tests
             B.EpH_ExportToExcel.EpOnEpH_C1_StopExport += kraj;
             try
             {
-                using (var d = new Dijalozi("/tmp/i9_izvestaji/ne_sme.xlsx", "OK"))
+                using (var d = new Dijalozi("/tmp/SolreNo_izvestaji/ne_sme.xlsx", "OK"))
                 {
                     Assert.False((bool)m.Invoke(null, null));
                     Assert.Equal(new[] { "Greška: Nema podataka za ispis." }, d.Poruke);

@@ -14,11 +14,11 @@ using Xunit;
 
 namespace SolreNo.UI.Tests
 {
-    // Kontrole za unos i dijalozi (jobs.md 1.7, 1.8): kontrola na formi, korisnik kuca, bira i klikce;
+    // Kontrole za unos i dijalozi: kontrola na formi, korisnik kuca, bira i klikce;
     // kontrole iz baze pune se iz zamene za SQL Server (src/Baza/HUBIE.sql, tests/run je pokrece).
     public class KontroleTestovi
     {
-        const string Folder = "/tmp/i13_kontrole";
+        const string Folder = "/tmp/SolreNo_kontrole";
 
         public KontroleTestovi()
         {
