@@ -26,7 +26,7 @@ namespace SolreNo.UI.Stampa
                 /// <returns></returns>
                 public bool EpH_ExportCSV_UNI_DGV()
                 {
-                    bool is_Kompajlirano = false;
+                    bool is_Uspesno = false;
                     string PorukaZaIspis = "";
                     try
                     {
@@ -56,18 +56,18 @@ namespace SolreNo.UI.Stampa
                         {
                             string file_nazi = "";
 
-                            SaveFileDialog fgv_sto_god = new SaveFileDialog();
-                            fgv_sto_god.InitialDirectory = EpH_ExportToAny.PUTANJA_ZA_EXPORT;
-                            fgv_sto_god.Filter = @"CSV (*.csv)|*.csv";
-                            fgv_sto_god.FileName = ess.EpH_FILE_NAME.Trim() + " - " + EpExtendedMethodes.EpH_RemoveInvalidFilePathCharacters(DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss"), "_") + ".csv";
+                            SaveFileDialog saveFileDialog1 = new SaveFileDialog();
+                            saveFileDialog1.InitialDirectory = EpH_ExportToAny.PUTANJA_ZA_EXPORT;
+                            saveFileDialog1.Filter = @"CSV (*.csv)|*.csv";
+                            saveFileDialog1.FileName = ess.EpH_FILE_NAME.Trim() + " - " + EpExtendedMethodes.EpH_RemoveInvalidFilePathCharacters(DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss"), "_") + ".csv";
 
-                            if (fgv_sto_god.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                            if (saveFileDialog1.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                             {
-                                if (File.Exists(fgv_sto_god.FileName))
+                                if (File.Exists(saveFileDialog1.FileName))
                                 {
                                     try
                                     {
-                                        File.Delete(fgv_sto_god.FileName);
+                                        File.Delete(saveFileDialog1.FileName);
                                     }
                                     catch (IOException io)
                                     {
@@ -100,8 +100,8 @@ namespace SolreNo.UI.Stampa
                                                               ? "" : cell.Value + "", ess.EpH_CSV_Separator)).ToArray()));
                                 }
 
-                                File.WriteAllText(fgv_sto_god.FileName, sb.ToString(), System.Text.Encoding.UTF8);
-                                is_Kompajlirano = true;
+                                File.WriteAllText(saveFileDialog1.FileName, sb.ToString(), System.Text.Encoding.UTF8);
+                                is_Uspesno = true;
                             }
                         }
                     }
@@ -112,10 +112,10 @@ namespace SolreNo.UI.Stampa
                     }
                     finally
                     {
-                        OnEpH_StopExport(new object(), new EpH_StopExportEventArgs(!is_Kompajlirano, PorukaZaIspis));
+                        OnEpH_StopExport(new object(), new EpH_StopExportEventArgs(!is_Uspesno, PorukaZaIspis));
                     }
 
-                    return is_Kompajlirano;
+                    return is_Uspesno;
                 }
                 #endregion EpH_ExportCSV_UNI_DGV()
 
@@ -264,7 +264,7 @@ namespace SolreNo.UI.Stampa
                 /// <returns></returns>
                 public bool EpH_ExportTxT_UNI_DGV()
                 {
-                    bool is_Kompajlirano = false;
+                    bool is_Uspesno = false;
                     string PorukaZaIspis = "";
                     try
                     {
@@ -294,20 +294,20 @@ namespace SolreNo.UI.Stampa
                         {
                             string file_nazi = "";
 
-                            SaveFileDialog fgv_sto_god = new SaveFileDialog();
-                            fgv_sto_god.InitialDirectory = EpH_ExportToAny.PUTANJA_ZA_EXPORT;
-                            fgv_sto_god.Filter = @"TXT (*.txt)|*.txt";
-                            fgv_sto_god.FileName = ess.EpH_FILE_NAME.Trim() + " - " + EpExtendedMethodes.EpH_RemoveInvalidFilePathCharacters(DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss"), "_") + ".txt";
+                            SaveFileDialog saveFileDialog1 = new SaveFileDialog();
+                            saveFileDialog1.InitialDirectory = EpH_ExportToAny.PUTANJA_ZA_EXPORT;
+                            saveFileDialog1.Filter = @"TXT (*.txt)|*.txt";
+                            saveFileDialog1.FileName = ess.EpH_FILE_NAME.Trim() + " - " + EpExtendedMethodes.EpH_RemoveInvalidFilePathCharacters(DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss"), "_") + ".txt";
 
-                            if (fgv_sto_god.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                            if (saveFileDialog1.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                             {
 
 
-                                if (File.Exists(fgv_sto_god.FileName))
+                                if (File.Exists(saveFileDialog1.FileName))
                                 {
                                     try
                                     {
-                                        File.Delete(fgv_sto_god.FileName);
+                                        File.Delete(saveFileDialog1.FileName);
                                     }
                                     catch (IOException io)
                                     {
@@ -340,8 +340,8 @@ namespace SolreNo.UI.Stampa
                                                               ? "" : cell.Value + "", ess.EpH_TxT_Separator)).ToArray()));
                                 }
 
-                                File.WriteAllText(fgv_sto_god.FileName, sb.ToString(), System.Text.Encoding.UTF8);
-                                is_Kompajlirano = true;
+                                File.WriteAllText(saveFileDialog1.FileName, sb.ToString(), System.Text.Encoding.UTF8);
+                                is_Uspesno = true;
                             }
                         }
                     }
@@ -352,10 +352,10 @@ namespace SolreNo.UI.Stampa
                     }
                     finally
                     {
-                        OnEpH_StopExport(new object(), new EpH_StopExportEventArgs(!is_Kompajlirano, PorukaZaIspis));
+                        OnEpH_StopExport(new object(), new EpH_StopExportEventArgs(!is_Uspesno, PorukaZaIspis));
                     }
 
-                    return is_Kompajlirano;
+                    return is_Uspesno;
                 }
                 #endregion EpH_ExportTxt_UNI_DGV()
 
@@ -483,7 +483,7 @@ namespace SolreNo.UI.Stampa
 
                 public bool EpH_ExportXml_UNI_DGV()
                 {
-                    bool is_Kompajlirano = false;
+                    bool is_Uspesno = false;
                     string PorukaZaIspis = "";
                     try
                     {
@@ -511,17 +511,17 @@ namespace SolreNo.UI.Stampa
                         {
                             string file_nazi = "";
 
-                            SaveFileDialog fgv_sto_god = new SaveFileDialog();
-                            fgv_sto_god.InitialDirectory = EpH_ExportToAny.PUTANJA_ZA_EXPORT;
-                            fgv_sto_god.Filter = @"XML|*.xml";
-                            fgv_sto_god.FileName = ess.EpH_FILE_NAME.Trim() + " - " + EpExtendedMethodes.EpH_RemoveInvalidFilePathCharacters(DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss"), "_") + ".xml";
-                            if (fgv_sto_god.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                            SaveFileDialog saveFileDialog1 = new SaveFileDialog();
+                            saveFileDialog1.InitialDirectory = EpH_ExportToAny.PUTANJA_ZA_EXPORT;
+                            saveFileDialog1.Filter = @"XML|*.xml";
+                            saveFileDialog1.FileName = ess.EpH_FILE_NAME.Trim() + " - " + EpExtendedMethodes.EpH_RemoveInvalidFilePathCharacters(DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss"), "_") + ".xml";
+                            if (saveFileDialog1.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                             {
-                                if (File.Exists(fgv_sto_god.FileName))
+                                if (File.Exists(saveFileDialog1.FileName))
                                 {
                                     try
                                     {
-                                        File.Delete(fgv_sto_god.FileName);
+                                        File.Delete(saveFileDialog1.FileName);
                                     }
                                     catch (IOException io)
                                     {
@@ -597,8 +597,8 @@ namespace SolreNo.UI.Stampa
                                             throw;
                                         }
                                         ds.Tables.Add(dtn);
-                                        ds.WriteXml(fgv_sto_god.FileName);
-                                        is_Kompajlirano = true;
+                                        ds.WriteXml(saveFileDialog1.FileName);
+                                        is_Uspesno = true;
                                     }
                                 }
                             }
@@ -611,10 +611,10 @@ namespace SolreNo.UI.Stampa
                     }
                     finally
                     {
-                        OnEpH_StopExport(new object(), new EpH_StopExportEventArgs(!is_Kompajlirano, PorukaZaIspis));
+                        OnEpH_StopExport(new object(), new EpH_StopExportEventArgs(!is_Uspesno, PorukaZaIspis));
                     }
 
-                    return is_Kompajlirano;
+                    return is_Uspesno;
                 }
 
                 #region DGV

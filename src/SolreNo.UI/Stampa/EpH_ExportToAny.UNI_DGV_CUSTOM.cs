@@ -479,9 +479,9 @@ namespace SolreNo.UI.Stampa
 
                                             EpH_ColorItemList listaBoja = dgvcEpicaExport.OwningColumn.DefaultCellStyle.Tag as EpH_ColorItemList;
 
-                                            EpH_ColorItem colorItemAligment = listaBoja.EpH_GetItem(checkInt32);
+                                            EpH_ColorItem colorItem = listaBoja.EpH_GetItem(checkInt32);
 
-                                            Color textExportColor = colorItemAligment.ItemColor;
+                                            Color textExportColor = colorItem.ItemColor;
 
                                             exportVal = checkInt32 > 0 ? EpH_ExportToAny.BULLET_MARK : "";
 
@@ -495,7 +495,7 @@ namespace SolreNo.UI.Stampa
                                             sheet[rbStartDataGrid, columnIndex].Style = stDec_BOOL_COLOR;
 
                                             // Set comment
-                                            if (colorItemAligment.ItemColorTextAsToolTip == true)
+                                            if (colorItem.ItemColorTextAsToolTip == true)
                                             {
                                                 //kreiranje komentara za boje aligmet
                                                 string comentarH = "";
@@ -504,7 +504,7 @@ namespace SolreNo.UI.Stampa
                                                     comentarH = ((IEpDGV_ColumnHeaderCell)dgvcEpicaExport.OwningColumn.HeaderCell).EpAlternateHeaderText;
                                                 }
 
-                                                string comentarF = colorItemAligment.ItemColorText.ToString();
+                                                string comentarF = colorItem.ItemColorText.ToString();
 
                                                 if (!comentarF.EpH_IsNullOrWhiteSpace())
                                                 {
@@ -531,20 +531,20 @@ namespace SolreNo.UI.Stampa
 
                                             List<Image> listaBoja = dgvcEpicaExport.OwningColumn.DefaultCellStyle.Tag as List<Image>;
 
-                                            Image imgAligment = null;
+                                            Image slika = null;
 
                                             exportVal = "";
 
                                             try
                                             {
-                                                imgAligment = listaBoja[checkInt32];
+                                                slika = listaBoja[checkInt32];
                                             }
                                             catch
                                             {
 
                                             }
 
-                                            if (imgAligment != null)
+                                            if (slika != null)
                                             {
                                                 //aktivirati sizziranje sirine, srazmerno za visinu
                                                 try
@@ -556,9 +556,9 @@ namespace SolreNo.UI.Stampa
                                                     int exportSvHeight = 20;
                                                     int xImageNewWidth = 0;
                                                     int xImageNewHeight = 0;
-                                                    imgAligment = EpH_GraphicsUtil.EpH_LoadAndResizeImage(imgAligment, exportSvWidth, exportSvHeight, ref xImageNewWidth, ref xImageNewHeight);
+                                                    slika = EpH_GraphicsUtil.EpH_LoadAndResizeImage(slika, exportSvWidth, exportSvHeight, ref xImageNewWidth, ref xImageNewHeight);
 
-                                                    exportVal = imgAligment;
+                                                    exportVal = slika;
                                                 }
 
                                                 catch
@@ -734,7 +734,7 @@ namespace SolreNo.UI.Stampa
                                     else if (dgvcEpicaExport.ValueType == typeof(Image))
                                     {
                                         //aktivirati sizziranje sirine, srazmerno za visinu
-                                        Image imgAligment = null;
+                                        Image slika = null;
 
                                         exportVal = "";
 
@@ -745,7 +745,7 @@ namespace SolreNo.UI.Stampa
                                             EpH_DGV_Columns_Data xColumn = DGV_COLUMNS_DATA[columnIndex];
 
 
-                                            imgAligment = (drEpicaExport.Cells[dgvcEpicaExport.OwningColumn.Name].FormattedValue as Image) ?? ((DataGridViewImageColumn)drEpicaExport.Cells[dgvcEpicaExport.OwningColumn.Name].OwningColumn).Image;
+                                            slika = (drEpicaExport.Cells[dgvcEpicaExport.OwningColumn.Name].FormattedValue as Image) ?? ((DataGridViewImageColumn)drEpicaExport.Cells[dgvcEpicaExport.OwningColumn.Name].OwningColumn).Image;
 
                                             int exportSvWidth = C1XLBook.TwipsToPixels(xColumn.COLUMN_WIDTH);
 
@@ -753,10 +753,10 @@ namespace SolreNo.UI.Stampa
 
                                             int xImageNewWidth = 0;
                                             int xImageNewHeight = 0;
-                                            imgAligment = EpH_GraphicsUtil.EpH_LoadAndResizeImage(imgAligment, exportSvWidth, exportSvHeight, ref xImageNewWidth, ref xImageNewHeight);
+                                            slika = EpH_GraphicsUtil.EpH_LoadAndResizeImage(slika, exportSvWidth, exportSvHeight, ref xImageNewWidth, ref xImageNewHeight);
 
 
-                                            exportVal = imgAligment;
+                                            exportVal = slika;
                                         }
                                         catch
                                         {
@@ -1208,11 +1208,11 @@ namespace SolreNo.UI.Stampa
                                 }
 
                                 #region Collapse Header Cells
-                                int RBroj_ZaglavljaTableHeaderLenght = 0;
+                                int RBroj_ZaglavljaTableHeaderLength = 0;
 
                                 try
                                 {
-                                    RBroj_ZaglavljaTableHeaderLenght = DGV_COLUMNS_DATA
+                                    RBroj_ZaglavljaTableHeaderLength = DGV_COLUMNS_DATA
                                     .OfType<EpH_DGV_Columns_Data>().ToList().Where(ep => ep.Column_ID <= columnIndex && ep.CollapseExpandBox)
                                     .ToList().Count();
                                 }
@@ -1222,7 +1222,7 @@ namespace SolreNo.UI.Stampa
                                 }
 
 
-                                int beginCell_CollapseHeaderRows = rbStartRowFilterDataHeader + RBroj_ZaglavljaTableHeaderLenght;    // ne treba -1  
+                                int beginCell_CollapseHeaderRows = rbStartRowFilterDataHeader + RBroj_ZaglavljaTableHeaderLength;    // ne treba -1  
 
                                 int endCell_CollapseHeaderRows = rbStartRowFilterDataHeader + (RBroj_ZaglavljaTable - 1);
 
@@ -1262,11 +1262,11 @@ namespace SolreNo.UI.Stampa
                             }
                             else
                             {
-                                int RBroj_ZaglavljaTableHeaderLenght = 0;
+                                int RBroj_ZaglavljaTableHeaderLength = 0;
 
                                 try
                                 {
-                                    RBroj_ZaglavljaTableHeaderLenght = DGV_COLUMNS_DATA
+                                    RBroj_ZaglavljaTableHeaderLength = DGV_COLUMNS_DATA
                                    .OfType<EpH_DGV_Columns_Data>().ToList().Where(ep => ep.Column_ID < columnIndex && ep.CollapseExpandBox)
                                    .ToList().Count();
                                 }
@@ -1280,7 +1280,7 @@ namespace SolreNo.UI.Stampa
 
 
 
-                                int beginCell_CollapseHeaderRows = rbStartRowFilterDataHeader + RBroj_ZaglavljaTableHeaderLenght;    // ne treba -1  
+                                int beginCell_CollapseHeaderRows = rbStartRowFilterDataHeader + RBroj_ZaglavljaTableHeaderLength;    // ne treba -1  
 
                                 int endCell_CollapseHeaderRows = rbStartRowFilterDataHeader + (RBroj_ZaglavljaTable - 1);
 

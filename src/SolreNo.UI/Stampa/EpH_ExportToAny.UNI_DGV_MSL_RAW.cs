@@ -36,7 +36,7 @@ namespace SolreNo.UI.Stampa
                     int intStartHeadersRowIndex;
                     int intCurrentLastRow;
                     C1XLBook exWorkbook;
-                    XLSheet exCurrentShhet;
+                    XLSheet exCurrentSheet;
                     int exCurrentColumnIndex;
                     EpH_StartExportEventArgs exEpH_StartExportEventArgs;
                     EpH_MultiSheetList exSheetsList;
@@ -153,8 +153,8 @@ namespace SolreNo.UI.Stampa
                                 {
                                     exExcelSheetName = exExcelSheetName.Substring(0, 30);
                                 }
-                                exCurrentShhet = exWorkbook.Sheets.Add(exExcelSheetName);
-                                exCurrentShhet.DefaultColumnWidth = 2000;
+                                exCurrentSheet = exWorkbook.Sheets.Add(exExcelSheetName);
+                                exCurrentSheet.DefaultColumnWidth = 2000;
                                 if (exColumnsData.Count == 0)
                                 {
                                     if (exGrid != null)
@@ -173,10 +173,10 @@ namespace SolreNo.UI.Stampa
                                                 {
                                                     exBrojRedovaKomentara = exColKomentar.Split(new[] { "\r\n", "\r", "\n" }, StringSplitOptions.None).Count() + 1;
 
-                                                    exCurrentShhet.Comments.Add(intStartHeadersRowIndex, exCurrentColumnIndex, exDGV_Column_EpH_PrikaziMe.HeaderText, exColKomentar, true);
-                                                    exCurrentShhet.Comments[exCurrentShhet.Comments.Count - 1].TextBox.Rectangle = new System.Drawing.Rectangle(
-                                                        exCurrentShhet.Comments[exCurrentShhet.Comments.Count - 1].TextBox.Rectangle.X,
-                                                        exCurrentShhet.Comments[exCurrentShhet.Comments.Count - 1].TextBox.Rectangle.Y,
+                                                    exCurrentSheet.Comments.Add(intStartHeadersRowIndex, exCurrentColumnIndex, exDGV_Column_EpH_PrikaziMe.HeaderText, exColKomentar, true);
+                                                    exCurrentSheet.Comments[exCurrentSheet.Comments.Count - 1].TextBox.Rectangle = new System.Drawing.Rectangle(
+                                                        exCurrentSheet.Comments[exCurrentSheet.Comments.Count - 1].TextBox.Rectangle.X,
+                                                        exCurrentSheet.Comments[exCurrentSheet.Comments.Count - 1].TextBox.Rectangle.Y,
                                                         5000,
                                                         exBrojRedovaKomentara * 220 + 320);
                                                 }
@@ -192,8 +192,8 @@ namespace SolreNo.UI.Stampa
                                 exCurrentColumnIndex = 0;
                                 grouping = 0;
 
-                                exCurrentShhet.OutlinesBelow = false;
-                                exCurrentShhet.OutlinesRight = true;
+                                exCurrentSheet.OutlinesBelow = false;
+                                exCurrentSheet.OutlinesRight = true;
 
                                 foreach (DataGridViewRow exRow in exGrid.SHEET_ROWS)
                                 {
@@ -209,7 +209,7 @@ namespace SolreNo.UI.Stampa
                                                 {
                                                     if (grouping < 100)
                                                     {
-                                                        exCurrentShhet.Rows[intCurrentLastRow].OutlineLevel = exEpH_StartExportEventArgs.EpH_GROUP_ROW_ITEM_LIST.GetOutlineLevelByGroup(grouping);
+                                                        exCurrentSheet.Rows[intCurrentLastRow].OutlineLevel = exEpH_StartExportEventArgs.EpH_GROUP_ROW_ITEM_LIST.GetOutlineLevelByGroup(grouping);
                                                     }
                                                 }
                                             }
@@ -222,12 +222,12 @@ namespace SolreNo.UI.Stampa
                                             //red iznad grupisanih proizvoda
                                             if (exGroupedRowItem.GROUP_INDEX != 0)
                                             {
-                                                exCurrentShhet[intCurrentLastRow, exGroupColumnIndex].Value = exGroupedRowItem.HEADER_TEXT + " : " + exRow.Cells[exGroupedRowItem.GROUPED_COLUMN_NAME].FormattedValue.ToString();
+                                                exCurrentSheet[intCurrentLastRow, exGroupColumnIndex].Value = exGroupedRowItem.HEADER_TEXT + " : " + exRow.Cells[exGroupedRowItem.GROUPED_COLUMN_NAME].FormattedValue.ToString();
                                                 exRange = new XLCellRange(intCurrentLastRow, intCurrentLastRow, exGroupColumnIndex, exColumnsData.Count - 1);
-                                                exCurrentShhet.MergedCells.Add(exRange);
+                                                exCurrentSheet.MergedCells.Add(exRange);
                                                 for (int h = 0; h <= exColumnsData.Count - 1; h++)
                                                 {
-                                                    exCurrentShhet[intCurrentLastRow, h].Style = exGroupedRowItem.GROUP_INDEX == 100 ? EpH_C1_Helper.EpH_StylesUNI.ST_TOP_GRP : EpH_C1_Helper.EpH_StylesUNI.ST_TOP1_GRP;
+                                                    exCurrentSheet[intCurrentLastRow, h].Style = exGroupedRowItem.GROUP_INDEX == 100 ? EpH_C1_Helper.EpH_StylesUNI.ST_TOP_GRP : EpH_C1_Helper.EpH_StylesUNI.ST_TOP1_GRP;
                                                 }
                                                 intCurrentLastRow = intCurrentLastRow + 1;
                                                 continue;
@@ -252,15 +252,15 @@ namespace SolreNo.UI.Stampa
                                                     {
                                                         case EpDataTypes.EpTextCenter:
                                                             exValue = exRow.Cells[exCell.OwningColumn.Name].FormattedValue;
-                                                            exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = (exIsBOLD == false) ? EpH_C1_Helper.EpH_StylesUNI.ST_REGULAR_TEXT_CENTER : EpH_C1_Helper.EpH_StylesUNI.ST_BOLD_TEXT_CENTER;
+                                                            exCurrentSheet[intCurrentLastRow, exCurrentColumnIndex].Style = (exIsBOLD == false) ? EpH_C1_Helper.EpH_StylesUNI.ST_REGULAR_TEXT_CENTER : EpH_C1_Helper.EpH_StylesUNI.ST_BOLD_TEXT_CENTER;
                                                             break;
                                                         case EpDataTypes.EpDate:
                                                             exValue = exRow.Cells[exCell.OwningColumn.Name].FormattedValue;
-                                                            exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = (exIsBOLD == false) ? EpH_C1_Helper.EpH_StylesUNI.ST_REGULAR_DATE : EpH_C1_Helper.EpH_StylesUNI.ST_BOLD_DATE;
+                                                            exCurrentSheet[intCurrentLastRow, exCurrentColumnIndex].Style = (exIsBOLD == false) ? EpH_C1_Helper.EpH_StylesUNI.ST_REGULAR_DATE : EpH_C1_Helper.EpH_StylesUNI.ST_BOLD_DATE;
                                                             break;
                                                         case EpDataTypes.EpDateTime:
                                                             exValue = exRow.Cells[exCell.OwningColumn.Name].FormattedValue;
-                                                            exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = (exIsBOLD == false) ? EpH_C1_Helper.EpH_StylesUNI.ST_REGULAR_DATETIME : EpH_C1_Helper.EpH_StylesUNI.ST_BOLD_DATETIME;
+                                                            exCurrentSheet[intCurrentLastRow, exCurrentColumnIndex].Style = (exIsBOLD == false) ? EpH_C1_Helper.EpH_StylesUNI.ST_REGULAR_DATETIME : EpH_C1_Helper.EpH_StylesUNI.ST_BOLD_DATETIME;
                                                             break;
                                                         case EpDataTypes.EpBoolCenter:
                                                             exValue = exRow.Cells[exCell.OwningColumn.Name].FormattedValue;
@@ -268,7 +268,7 @@ namespace SolreNo.UI.Stampa
                                                             exStyle_1.AlignHorz = XLAlignHorzEnum.Center;
                                                             XLStyle exStyle_2 = EpH_C1_Helper.EpH_StylesUNI.ST_BOLD_TEXT_CENTER.Clone();
                                                             exStyle_2.AlignHorz = XLAlignHorzEnum.Center;
-                                                            exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = (exIsBOLD == false) ? exStyle_1 : exStyle_2;
+                                                            exCurrentSheet[intCurrentLastRow, exCurrentColumnIndex].Style = (exIsBOLD == false) ? exStyle_1 : exStyle_2;
                                                             break;
                                                         case EpDataTypes.EpDecimal:
                                                             exValue = AspExt.AspToDecimal(exRow.Cells[exCell.OwningColumn.Name].FormattedValue);
@@ -276,7 +276,7 @@ namespace SolreNo.UI.Stampa
                                                             exStyle_3.Format = exCell.OwningColumn.DefaultCellStyle.Format;
                                                             XLStyle exStyle_4 = EpH_C1_Helper.EpH_StylesUNI.ST_BOLD_DECIMAL.Clone();
                                                             exStyle_4.Format = exCell.OwningColumn.DefaultCellStyle.Format;
-                                                            exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = (exIsBOLD == false) ? exStyle_3 : exStyle_4;
+                                                            exCurrentSheet[intCurrentLastRow, exCurrentColumnIndex].Style = (exIsBOLD == false) ? exStyle_3 : exStyle_4;
                                                             break;
                                                     }
                                                 }
@@ -286,13 +286,13 @@ namespace SolreNo.UI.Stampa
                                                     exLstCelColor = exCell.OwningColumn.DefaultCellStyle.Tag as List<Color>;
                                                     exCelColor = exLstCelColor[(exCurrentValue ? 1 : 0)];
                                                     exValue = exCurrentValue ? BULLET_MARK : "";
-                                                    exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = EpH_C1_Helper.EpH_StylesUNI.ST_CHECK_MARK;
+                                                    exCurrentSheet[intCurrentLastRow, exCurrentColumnIndex].Style = EpH_C1_Helper.EpH_StylesUNI.ST_CHECK_MARK;
 
                                                     /*  */
-                                                    exCellStyle_CheckMark = exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style.Clone();
+                                                    exCellStyle_CheckMark = exCurrentSheet[intCurrentLastRow, exCurrentColumnIndex].Style.Clone();
                                                     exCellStyle_CheckMark.Font = new Font(exCellStyle_CheckMark.Font.FontFamily, exCellStyle_CheckMark.Font.Size + 1, FontStyle.Bold);
                                                     exCellStyle_CheckMark.ForeColor = exCelColor;
-                                                    exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = exCellStyle_CheckMark;
+                                                    exCurrentSheet[intCurrentLastRow, exCurrentColumnIndex].Style = exCellStyle_CheckMark;
                                                 }
                                                 else if (exCell.OwningColumn.DefaultCellStyle.Tag is List<Color>)
                                                 {
@@ -300,13 +300,13 @@ namespace SolreNo.UI.Stampa
                                                     exLstCelColor = exCell.OwningColumn.DefaultCellStyle.Tag as List<Color>;
                                                     exCelColor = exLstCelColor[exValueIndex];
                                                     exValue = exValueIndex > 0 ? BULLET_MARK : "";
-                                                    exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = EpH_C1_Helper.EpH_StylesUNI.ST_CHECK_MARK;
+                                                    exCurrentSheet[intCurrentLastRow, exCurrentColumnIndex].Style = EpH_C1_Helper.EpH_StylesUNI.ST_CHECK_MARK;
 
                                                     /*  */
-                                                    exCellStyle_CheckMark = exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style.Clone();
+                                                    exCellStyle_CheckMark = exCurrentSheet[intCurrentLastRow, exCurrentColumnIndex].Style.Clone();
                                                     exCellStyle_CheckMark.Font = new Font(exCellStyle_CheckMark.Font.FontFamily, exCellStyle_CheckMark.Font.Size + 1, FontStyle.Bold);
                                                     exCellStyle_CheckMark.ForeColor = exCelColor;
-                                                    exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = exCellStyle_CheckMark;
+                                                    exCurrentSheet[intCurrentLastRow, exCurrentColumnIndex].Style = exCellStyle_CheckMark;
                                                 }
                                                 else if (exCell.OwningColumn.DefaultCellStyle.Tag is EpH_ColorItemList)
                                                 {
@@ -314,11 +314,11 @@ namespace SolreNo.UI.Stampa
                                                     exCelColorItemList = exCell.OwningColumn.DefaultCellStyle.Tag as EpH_ColorItemList;
                                                     exCelColorItem = exCelColorItemList.EpH_GetItem(exValueIndex);
                                                     exValue = exValueIndex > 0 ? BULLET_MARK : "";
-                                                    exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = EpH_C1_Helper.EpH_StylesUNI.ST_CHECK_MARK;
-                                                    exCellStyle_CheckMark = exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style.Clone();
+                                                    exCurrentSheet[intCurrentLastRow, exCurrentColumnIndex].Style = EpH_C1_Helper.EpH_StylesUNI.ST_CHECK_MARK;
+                                                    exCellStyle_CheckMark = exCurrentSheet[intCurrentLastRow, exCurrentColumnIndex].Style.Clone();
                                                     exCellStyle_CheckMark.Font = new Font(exCellStyle_CheckMark.Font.FontFamily, exCellStyle_CheckMark.Font.Size + 1, FontStyle.Bold);
                                                     exCellStyle_CheckMark.ForeColor = exCelColorItem.ItemColor;
-                                                    exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = exCellStyle_CheckMark;
+                                                    exCurrentSheet[intCurrentLastRow, exCurrentColumnIndex].Style = exCellStyle_CheckMark;
 
                                                     /*  */
                                                     if (exCelColorItem.ItemColorTextAsToolTip)
@@ -334,10 +334,10 @@ namespace SolreNo.UI.Stampa
                                                         if (!exCommentText.EpH_IsNullOrWhiteSpace())
                                                         {
                                                             exBrojRedovaKomentara = exCommentText.Split(new[] { "\r\n", "\r", "\n" }, StringSplitOptions.None).Count() + 1;
-                                                            exCurrentShhet.Comments.Add(intCurrentLastRow, exCurrentColumnIndex, exColumnAlternateHeaderText, exCommentText, true);
-                                                            exCurrentShhet.Comments[exCurrentShhet.Comments.Count - 1].TextBox.Rectangle = new System.Drawing.Rectangle(
-                                                                exCurrentShhet.Comments[exCurrentShhet.Comments.Count - 1].TextBox.Rectangle.X,
-                                                                exCurrentShhet.Comments[exCurrentShhet.Comments.Count - 1].TextBox.Rectangle.Y,
+                                                            exCurrentSheet.Comments.Add(intCurrentLastRow, exCurrentColumnIndex, exColumnAlternateHeaderText, exCommentText, true);
+                                                            exCurrentSheet.Comments[exCurrentSheet.Comments.Count - 1].TextBox.Rectangle = new System.Drawing.Rectangle(
+                                                                exCurrentSheet.Comments[exCurrentSheet.Comments.Count - 1].TextBox.Rectangle.X,
+                                                                exCurrentSheet.Comments[exCurrentSheet.Comments.Count - 1].TextBox.Rectangle.Y,
                                                                 5000,
                                                                 exBrojRedovaKomentara * 220 + 320);
                                                         }
@@ -367,10 +367,10 @@ namespace SolreNo.UI.Stampa
                                                             {
                                                             }
 
-                                                            exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = (exIsBOLD == false) ? EpH_C1_Helper.EpH_StylesUNI.ST_REGULAR_N : EpH_C1_Helper.EpH_StylesUNI.ST_BOLD_N;
-                                                            xExcelCellStyle = exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style.Clone();
+                                                            exCurrentSheet[intCurrentLastRow, exCurrentColumnIndex].Style = (exIsBOLD == false) ? EpH_C1_Helper.EpH_StylesUNI.ST_REGULAR_N : EpH_C1_Helper.EpH_StylesUNI.ST_BOLD_N;
+                                                            xExcelCellStyle = exCurrentSheet[intCurrentLastRow, exCurrentColumnIndex].Style.Clone();
                                                             xExcelCellStyle.Format = exCell.OwningColumn.DefaultCellStyle.Format;
-                                                            exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = xExcelCellStyle;
+                                                            exCurrentSheet[intCurrentLastRow, exCurrentColumnIndex].Style = xExcelCellStyle;
 
                                                             break;
                                                         case EpH_ExportToAnyTagState.EpNumberInt32:
@@ -392,10 +392,10 @@ namespace SolreNo.UI.Stampa
                                                             catch
                                                             {
                                                             }
-                                                            exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = (exIsBOLD == false) ? EpH_C1_Helper.EpH_StylesUNI.ST_REGULAR_N : EpH_C1_Helper.EpH_StylesUNI.ST_BOLD_N;
-                                                            xExcelCellStyle = exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style.Clone();
+                                                            exCurrentSheet[intCurrentLastRow, exCurrentColumnIndex].Style = (exIsBOLD == false) ? EpH_C1_Helper.EpH_StylesUNI.ST_REGULAR_N : EpH_C1_Helper.EpH_StylesUNI.ST_BOLD_N;
+                                                            xExcelCellStyle = exCurrentSheet[intCurrentLastRow, exCurrentColumnIndex].Style.Clone();
                                                             xExcelCellStyle.Format = exCell.OwningColumn.DefaultCellStyle.Format;
-                                                            exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = xExcelCellStyle;
+                                                            exCurrentSheet[intCurrentLastRow, exCurrentColumnIndex].Style = xExcelCellStyle;
 
                                                             break;
                                                         case EpH_ExportToAnyTagState.EpBoolAs01:
@@ -426,10 +426,10 @@ namespace SolreNo.UI.Stampa
                                                             {
                                                             }
 
-                                                            exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = (exIsBOLD == false) ? EpH_C1_Helper.EpH_StylesUNI.ST_REGULAR_TEXT_CENTER : EpH_C1_Helper.EpH_StylesUNI.ST_BOLD_TEXT_CENTER;
-                                                            xExcelCellStyle = exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style.Clone();
+                                                            exCurrentSheet[intCurrentLastRow, exCurrentColumnIndex].Style = (exIsBOLD == false) ? EpH_C1_Helper.EpH_StylesUNI.ST_REGULAR_TEXT_CENTER : EpH_C1_Helper.EpH_StylesUNI.ST_BOLD_TEXT_CENTER;
+                                                            xExcelCellStyle = exCurrentSheet[intCurrentLastRow, exCurrentColumnIndex].Style.Clone();
                                                             xExcelCellStyle.Format = exCell.OwningColumn.DefaultCellStyle.Format;
-                                                            exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = xExcelCellStyle;
+                                                            exCurrentSheet[intCurrentLastRow, exCurrentColumnIndex].Style = xExcelCellStyle;
 
                                                             break;
                                                         default:
@@ -440,23 +440,23 @@ namespace SolreNo.UI.Stampa
                                             else if (exCell.ValueType == typeof(Int16))
                                             {
                                                 exValue = AspExt.AspToInt16(exRow.Cells[exCell.OwningColumn.Name].FormattedValue);
-                                                exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = (exIsBOLD == false) ? EpH_C1_Helper.EpH_StylesUNI.ST_REGULAR_N : EpH_C1_Helper.EpH_StylesUNI.ST_BOLD_N;
+                                                exCurrentSheet[intCurrentLastRow, exCurrentColumnIndex].Style = (exIsBOLD == false) ? EpH_C1_Helper.EpH_StylesUNI.ST_REGULAR_N : EpH_C1_Helper.EpH_StylesUNI.ST_BOLD_N;
                                             }
                                             else if (exCell.ValueType == typeof(Int32))
                                             {
                                                 exValue = AspExt.AspToInt32(exRow.Cells[exCell.OwningColumn.Name].FormattedValue);
-                                                exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = (exIsBOLD == false) ? EpH_C1_Helper.EpH_StylesUNI.ST_REGULAR_N : EpH_C1_Helper.EpH_StylesUNI.ST_BOLD_N;
+                                                exCurrentSheet[intCurrentLastRow, exCurrentColumnIndex].Style = (exIsBOLD == false) ? EpH_C1_Helper.EpH_StylesUNI.ST_REGULAR_N : EpH_C1_Helper.EpH_StylesUNI.ST_BOLD_N;
                                             }
                                             else if (exCell.ValueType == typeof(Int64))
                                             {
                                                 exValue = AspExt.AspToInt64(exRow.Cells[exCell.OwningColumn.Name].FormattedValue);
-                                                exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = (exIsBOLD == false) ? EpH_C1_Helper.EpH_StylesUNI.ST_REGULAR_N : EpH_C1_Helper.EpH_StylesUNI.ST_BOLD_N;
+                                                exCurrentSheet[intCurrentLastRow, exCurrentColumnIndex].Style = (exIsBOLD == false) ? EpH_C1_Helper.EpH_StylesUNI.ST_REGULAR_N : EpH_C1_Helper.EpH_StylesUNI.ST_BOLD_N;
                                             }
                                             else if (exCell.ValueType == typeof(DateTime))
                                             {
                                                 exTempDate = AspExt.AspToDateTime(exRow.Cells[exCell.OwningColumn.Name].FormattedValue);
                                                 exValue = (exTempDate.Date.Year < 1900) ? "" : exTempDate.Date.ToString("dd.MM.yyyy");
-                                                exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = (exIsBOLD == false) ? EpH_C1_Helper.EpH_StylesUNI.ST_REGULAR_DATE : EpH_C1_Helper.EpH_StylesUNI.ST_BOLD_DATE;
+                                                exCurrentSheet[intCurrentLastRow, exCurrentColumnIndex].Style = (exIsBOLD == false) ? EpH_C1_Helper.EpH_StylesUNI.ST_REGULAR_DATE : EpH_C1_Helper.EpH_StylesUNI.ST_BOLD_DATE;
                                             }
                                             else if (exCell.ValueType == typeof(Decimal))
                                             {
@@ -478,13 +478,13 @@ namespace SolreNo.UI.Stampa
                                                 catch
                                                 {
                                                 }
-                                                exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = (exIsBOLD == false) ? EpH_C1_Helper.EpH_StylesUNI.ST_REGULAR_DECIMAL : EpH_C1_Helper.EpH_StylesUNI.ST_BOLD_DECIMAL;
+                                                exCurrentSheet[intCurrentLastRow, exCurrentColumnIndex].Style = (exIsBOLD == false) ? EpH_C1_Helper.EpH_StylesUNI.ST_REGULAR_DECIMAL : EpH_C1_Helper.EpH_StylesUNI.ST_BOLD_DECIMAL;
                                             }
                                             else if (exCell.ValueType == typeof(Boolean))
                                             {
                                                 exCurrentValue = AspExt.AspToBoolean(exRow.Cells[exCell.OwningColumn.Name].FormattedValue);
                                                 exValue = AspExt.AspToBoolean(exCurrentValue) ? CHECK_MARK : "";
-                                                exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = EpH_C1_Helper.EpH_StylesUNI.ST_CHECK_MARK;
+                                                exCurrentSheet[intCurrentLastRow, exCurrentColumnIndex].Style = EpH_C1_Helper.EpH_StylesUNI.ST_CHECK_MARK;
                                             }
                                             else if (exCell.ValueType == typeof(Image))
                                             {
@@ -506,22 +506,22 @@ namespace SolreNo.UI.Stampa
                                                     exValue = exCurrentImage;
                                                 }
                                                 catch { }
-                                                exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = EpH_C1_Helper.EpH_StylesUNI.ST_CHECK_MARK;
+                                                exCurrentSheet[intCurrentLastRow, exCurrentColumnIndex].Style = EpH_C1_Helper.EpH_StylesUNI.ST_CHECK_MARK;
                                             }
                                             else
                                             {
-                                                exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = (exIsBOLD == false) ? EpH_C1_Helper.EpH_StylesUNI.ST_REGULAR_T : EpH_C1_Helper.EpH_StylesUNI.ST_BOLD_T;
+                                                exCurrentSheet[intCurrentLastRow, exCurrentColumnIndex].Style = (exIsBOLD == false) ? EpH_C1_Helper.EpH_StylesUNI.ST_REGULAR_T : EpH_C1_Helper.EpH_StylesUNI.ST_BOLD_T;
                                             }
 
                                             if (exIsBOLD)
                                             {
-                                                exCellStyleForGroupping = exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style.Clone();
+                                                exCellStyleForGroupping = exCurrentSheet[intCurrentLastRow, exCurrentColumnIndex].Style.Clone();
                                                 exCellStyleForGroupping.Font = new Font(exCellStyleForGroupping.Font.FontFamily, exCellStyleForGroupping.Font.Size, FontStyle.Bold);
                                                 exCellStyleForGroupping.BackColor = (grouping == 100) ? EpH_C1_Helper.EpH_StylesUNI.ST_TOP_GRP.BackColor : EpH_C1_Helper.EpH_StylesUNI.ST_TOP1_GRP.BackColor;
-                                                exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = exCellStyleForGroupping;
+                                                exCurrentSheet[intCurrentLastRow, exCurrentColumnIndex].Style = exCellStyleForGroupping;
                                             }
 
-                                            exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Value = exValue;
+                                            exCurrentSheet[intCurrentLastRow, exCurrentColumnIndex].Value = exValue;
                                             exCurrentColumnIndex++;
                                         }
                                         catch (Exception ex)
@@ -559,7 +559,7 @@ namespace SolreNo.UI.Stampa
                                             {
                                                 if (exEpH_InitExportTotalEventArgs.EpH_DGV.Rows.Count > 0)
                                                 {
-                                                    exCurrentShhet.Rows[intCurrentLastRow].Height = 440;
+                                                    exCurrentSheet.Rows[intCurrentLastRow].Height = 440;
                                                     foreach (DataGridViewColumn DGV_Column_EpH_PrikaziMe in exEpH_InitExportTotalEventArgs.EpH_DGV.Columns)
                                                     {
                                                         exDGV_Column_EpH_PrikaziMe = DGV_Column_EpH_PrikaziMe;
@@ -592,7 +592,7 @@ namespace SolreNo.UI.Stampa
                                                         {
                                                             exTotalValue = AspExt.AspToDecimal(exEpH_InitExportTotalEventArgs.EpH_DGV.Rows[0].Cells[exDGV_Column_EpH_PrikaziMe.Index].FormattedValue);
                                                             EpH_C1_Helper.EpH_StylesUNI.ST_TOTAL_D.BackColor = Color.LightYellow;
-                                                            exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = EpH_C1_Helper.EpH_StylesUNI.ST_TOTAL_D;
+                                                            exCurrentSheet[intCurrentLastRow, exCurrentColumnIndex].Style = EpH_C1_Helper.EpH_StylesUNI.ST_TOTAL_D;
                                                             exTotalValue = AspExt.AspToDecimal(exEpH_InitExportTotalEventArgs.EpH_DGV.Rows[0].Cells[exDGV_Column_EpH_PrikaziMe.Index].FormattedValue);
                                                             try
                                                             {
@@ -612,56 +612,56 @@ namespace SolreNo.UI.Stampa
                                                             {
                                                             }
                                                             EpH_C1_Helper.EpH_StylesUNI.ST_TOTAL_D.BackColor = Color.LightYellow;
-                                                            exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = EpH_C1_Helper.EpH_StylesUNI.ST_TOTAL_D;
+                                                            exCurrentSheet[intCurrentLastRow, exCurrentColumnIndex].Style = EpH_C1_Helper.EpH_StylesUNI.ST_TOTAL_D;
 
-                                                            xExcelCellStyle = exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style.Clone();
+                                                            xExcelCellStyle = exCurrentSheet[intCurrentLastRow, exCurrentColumnIndex].Style.Clone();
                                                             xExcelCellStyle.Format = exDGV_Column_EpH_PrikaziMe.DefaultCellStyle.Format;
-                                                            exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = xExcelCellStyle;
+                                                            exCurrentSheet[intCurrentLastRow, exCurrentColumnIndex].Style = xExcelCellStyle;
                                                         }
                                                         else
                                                         {
                                                             if (exDGV_Column_EpH_PrikaziMe.ValueType == typeof(Int16))
                                                             {
                                                                 exTotalValue = AspExt.AspToInt16(exEpH_InitExportTotalEventArgs.EpH_DGV.Rows[0].Cells[exDGV_Column_EpH_PrikaziMe.Index].FormattedValue);
-                                                                exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = EpH_C1_Helper.EpH_StylesUNI.ST_TOTAL_N;
+                                                                exCurrentSheet[intCurrentLastRow, exCurrentColumnIndex].Style = EpH_C1_Helper.EpH_StylesUNI.ST_TOTAL_N;
                                                             }
                                                             else if (exDGV_Column_EpH_PrikaziMe.ValueType == typeof(Int32))
                                                             {
                                                                 exTotalValue = AspExt.AspToInt32(exEpH_InitExportTotalEventArgs.EpH_DGV.Rows[0].Cells[exDGV_Column_EpH_PrikaziMe.Index].FormattedValue);
-                                                                exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = EpH_C1_Helper.EpH_StylesUNI.ST_TOTAL_N;
+                                                                exCurrentSheet[intCurrentLastRow, exCurrentColumnIndex].Style = EpH_C1_Helper.EpH_StylesUNI.ST_TOTAL_N;
                                                             }
                                                             else if (exDGV_Column_EpH_PrikaziMe.ValueType == typeof(Int64))
                                                             {
                                                                 exTotalValue = AspExt.AspToInt64(exEpH_InitExportTotalEventArgs.EpH_DGV.Rows[0].Cells[exDGV_Column_EpH_PrikaziMe.Index].FormattedValue);
-                                                                exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = EpH_C1_Helper.EpH_StylesUNI.ST_TOTAL_N;
+                                                                exCurrentSheet[intCurrentLastRow, exCurrentColumnIndex].Style = EpH_C1_Helper.EpH_StylesUNI.ST_TOTAL_N;
                                                             }
                                                             else if (exDGV_Column_EpH_PrikaziMe.ValueType == typeof(Decimal))
                                                             {
                                                                 exTotalValue = AspExt.AspToDecimal(exEpH_InitExportTotalEventArgs.EpH_DGV.Rows[0].Cells[exDGV_Column_EpH_PrikaziMe.Index].FormattedValue);
-                                                                exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = EpH_C1_Helper.EpH_StylesUNI.ST_TOTAL_D;
+                                                                exCurrentSheet[intCurrentLastRow, exCurrentColumnIndex].Style = EpH_C1_Helper.EpH_StylesUNI.ST_TOTAL_D;
                                                             }
                                                             else if (exDGV_Column_EpH_PrikaziMe.ValueType == typeof(Boolean))
                                                             {
                                                                 exTotalValue = "";
-                                                                exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = EpH_C1_Helper.EpH_StylesUNI.ST_TOTAL;
+                                                                exCurrentSheet[intCurrentLastRow, exCurrentColumnIndex].Style = EpH_C1_Helper.EpH_StylesUNI.ST_TOTAL;
                                                             }
                                                             else if (exDGV_Column_EpH_PrikaziMe.ValueType == typeof(DateTime))
                                                             {
                                                                 exTotalValue = "";
-                                                                exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = EpH_C1_Helper.EpH_StylesUNI.ST_TOTAL;
+                                                                exCurrentSheet[intCurrentLastRow, exCurrentColumnIndex].Style = EpH_C1_Helper.EpH_StylesUNI.ST_TOTAL;
                                                             }
                                                             else if (exDGV_Column_EpH_PrikaziMe.ValueType == typeof(TimeSpan))
                                                             {
                                                                 exTotalValue = "";
-                                                                exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = EpH_C1_Helper.EpH_StylesUNI.ST_TOTAL;
+                                                                exCurrentSheet[intCurrentLastRow, exCurrentColumnIndex].Style = EpH_C1_Helper.EpH_StylesUNI.ST_TOTAL;
                                                             }
 
                                                             else
                                                             {
-                                                                exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Style = EpH_C1_Helper.EpH_StylesUNI.ST_TOTAL;
+                                                                exCurrentSheet[intCurrentLastRow, exCurrentColumnIndex].Style = EpH_C1_Helper.EpH_StylesUNI.ST_TOTAL;
                                                             }
                                                         }
-                                                        exCurrentShhet[intCurrentLastRow, exCurrentColumnIndex].Value = exTotalValue;
+                                                        exCurrentSheet[intCurrentLastRow, exCurrentColumnIndex].Value = exTotalValue;
                                                         exCurrentColumnIndex++;
                                                     }
 
@@ -674,8 +674,8 @@ namespace SolreNo.UI.Stampa
                                                             EpH_C1_Helper.EpH_StylesUNI.ST_TOTAL.Format = "";
                                                             EpH_C1_Helper.EpH_StylesUNI.ST_TOTAL.AlignHorz = XLAlignHorzEnum.Left;
                                                             exRange.Style = EpH_C1_Helper.EpH_StylesUNI.ST_TOTAL;
-                                                            exCurrentShhet.MergedCells.Add(exRange);
-                                                            exCurrentShhet[intCurrentLastRow, xRange.ROW_FROM].Value = xRange.RANGE_TEXT;
+                                                            exCurrentSheet.MergedCells.Add(exRange);
+                                                            exCurrentSheet[intCurrentLastRow, xRange.ROW_FROM].Value = xRange.RANGE_TEXT;
                                                         }
                                                     }
                                                     else
@@ -684,8 +684,8 @@ namespace SolreNo.UI.Stampa
                                                         EpH_C1_Helper.EpH_StylesUNI.ST_TOTAL.Format = "";
                                                         EpH_C1_Helper.EpH_StylesUNI.ST_TOTAL.AlignHorz = XLAlignHorzEnum.Left;
                                                         exRange.Style = EpH_C1_Helper.EpH_StylesUNI.ST_TOTAL;
-                                                        exCurrentShhet.MergedCells.Add(exRange);
-                                                        exCurrentShhet[intCurrentLastRow, 0].Value = "Total :";
+                                                        exCurrentSheet.MergedCells.Add(exRange);
+                                                        exCurrentSheet[intCurrentLastRow, 0].Value = "Total :";
                                                     }
                                                 }
                                             }
@@ -705,7 +705,7 @@ namespace SolreNo.UI.Stampa
                                 exCurrentColumnIndex = 0;
                                 for (int k = intStartHeadersRowIndex; k <= intStartHeadersRowIndex + (intColumnHeadersCount - 1); k++)
                                 {
-                                    exCurrentShhet.Rows[k].Height = intRowHeadersHeight * 20;
+                                    exCurrentSheet.Rows[k].Height = intRowHeadersHeight * 20;
                                 }
                                 exHeaderText = "";
                                 foreach (EpH_DGV_Columns_Data exColumnDataItem in exColumnsData)
@@ -713,9 +713,9 @@ namespace SolreNo.UI.Stampa
                                     exColumnData = exColumnDataItem;
                                     exHeaderText = exColumnData.COLUMN_ALTERNATE_HEADER_TEXT.EpH_IsNullOrWhiteSpace() ? exColumnData.COLUMN_HEADER_TEXT : exColumnData.COLUMN_ALTERNATE_HEADER_TEXT;
                                     exHeaderStyle = EpH_ExportToAny.GetHeaderStyle(exColumnData.COLUMN_INDEX, exWorkbook);
-                                    exCurrentShhet[intStartHeadersRowIndex, exCurrentColumnIndex].Style = exHeaderStyle;
-                                    exCurrentShhet[intStartHeadersRowIndex, exCurrentColumnIndex].Value = exHeaderText;
-                                    exCurrentShhet.Columns[exCurrentColumnIndex].Width = exColumnData.COLUMN_WIDTH;
+                                    exCurrentSheet[intStartHeadersRowIndex, exCurrentColumnIndex].Style = exHeaderStyle;
+                                    exCurrentSheet[intStartHeadersRowIndex, exCurrentColumnIndex].Value = exHeaderText;
+                                    exCurrentSheet.Columns[exCurrentColumnIndex].Width = exColumnData.COLUMN_WIDTH;
                                     exCurrentColumnIndex++;
                                 }
                             }
