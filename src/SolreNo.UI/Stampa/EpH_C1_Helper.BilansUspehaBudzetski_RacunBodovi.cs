@@ -528,7 +528,7 @@ namespace SolreNo.UI.Stampa
                                 {
                                     value = BibliotekaKlasa.AspExt.AspToDecimal(row[column.ColumnName]);
 
-                                    if (column.ColumnName.ToLower().ToString().Contains("_1".ToLower()))
+                                    if (column.ColumnName.ToLower().Contains("_1".ToLower()))
                                     {
                                         sheet[currentRow, currentCol].Style = (summType == 0 ? XLStyle_PercentageCell : XLStyle_Percentage);
                                     }

@@ -205,7 +205,7 @@ namespace SolreNo.UI.Stampa
                                         row_value = AspExt.AspToDecimal(drv[dtCol.ColumnName]);
 
                                         // STIL ZA PROCENT DECIMALNE VREDNOSTI
-                                        if (dtCol.ColumnName.ToLower().ToString().Contains("_1".ToLower()))
+                                        if (dtCol.ColumnName.ToLower().Contains("_1".ToLower()))
                                         {
                                             sheet[zaglavlje_start_row, zaglavlje_start_col].Style = rbr == 0 ? styNormalIznos_Procenat : styBoldIznos_Procenat;
                                         }
@@ -537,7 +537,7 @@ namespace SolreNo.UI.Stampa
                                         row_value = AspExt.AspToDecimal(drv[dtCol.ColumnName]);
 
                                         // STIL ZA PROCENT DECIMALNE VREDNOSTI
-                                        if (dtCol.ColumnName.ToLower().ToString().Contains("_1".ToLower()))
+                                        if (dtCol.ColumnName.ToLower().Contains("_1".ToLower()))
                                         {
                                             sheet[zaglavlje_start_row, zaglavlje_start_col].Style = rbr == 0 ? styNormalIznos_Procenat : styBoldIznos_Procenat;
                                         }

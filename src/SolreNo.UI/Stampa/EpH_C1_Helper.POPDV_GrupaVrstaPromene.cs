@@ -191,7 +191,7 @@ namespace SolreNo.UI.Stampa
                                                                     if (dataColumn.DataType == typeof(decimal))
                                                                     {
                                                                         putTo = BibliotekaKlasa.AspExt.AspToDecimal(dataRowView[dataColumn.ColumnName]);
-                                                                        if (dataColumn.ColumnName.ToLower().ToString().Contains("_1".ToLower()))
+                                                                        if (dataColumn.ColumnName.ToLower().Contains("_1".ToLower()))
                                                                         {
                                                                             sheet[_RIndex_ExportToExcel, colIndex].Style = ((rowLevel == 0) ? percentStyle : percentBoldStyle);
                                                                         }

@@ -278,7 +278,7 @@ namespace SolreNo.UI.Stampa
                                     cellValue = row[item.ColumnName].AspToDecimal();
 
                                     // Procenat
-                                    if (item.ColumnName.ToLower().ToString().Contains("_1".ToLower()))
+                                    if (item.ColumnName.ToLower().Contains("_1".ToLower()))
                                         worksheet[rowIndex, columnIndex].Style = rowCount == 0 ? stilDoublePercentage : stilBoldDoublePercentage;
                                     else
                                         worksheet[rowIndex, columnIndex].Style = rowCount == 0 ? stil : stilBold;

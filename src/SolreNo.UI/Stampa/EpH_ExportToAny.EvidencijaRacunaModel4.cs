@@ -519,10 +519,10 @@ namespace SolreNo.UI.Stampa
                                             {
                                                 if (!col.Visible) continue;
 
-                                                if (col.DataPropertyName.ToLower().ToString().Contains("grouping".ToLower())) continue;
-                                                if (col.DataPropertyName.ToLower().ToString().Contains("group".ToLower())) continue;
-                                                if (col.DataPropertyName.ToLower().ToString().Contains("expand".ToLower())) continue;
-                                                if (col.DataPropertyName.ToLower().ToString().Contains("Visible".ToLower())) continue;
+                                                if (col.DataPropertyName.ToLower().Contains("grouping".ToLower())) continue;
+                                                if (col.DataPropertyName.ToLower().Contains("group".ToLower())) continue;
+                                                if (col.DataPropertyName.ToLower().Contains("expand".ToLower())) continue;
+                                                if (col.DataPropertyName.ToLower().Contains("Visible".ToLower())) continue;
 
                                                 cellData = args2.EpH_DGV[col.Index, 0].FormattedValue.ToString();
 

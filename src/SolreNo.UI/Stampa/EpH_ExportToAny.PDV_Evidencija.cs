@@ -610,21 +610,21 @@ namespace SolreNo.UI.Stampa
                                             {
                                                 if (!column.Visible) { continue; }
 
-                                                if (column.DataPropertyName.ToLower().ToString().Contains("grouping".ToLower()))
+                                                if (column.DataPropertyName.ToLower().Contains("grouping".ToLower()))
                                                 {
                                                     continue;
                                                 }
-                                                if (column.DataPropertyName.ToLower().ToString().Contains("group".ToLower()))
+                                                if (column.DataPropertyName.ToLower().Contains("group".ToLower()))
                                                 {
                                                     continue;
                                                 }
 
-                                                if (column.DataPropertyName.ToLower().ToString().Contains("expand".ToLower()))
+                                                if (column.DataPropertyName.ToLower().Contains("expand".ToLower()))
                                                 {
                                                     continue;
                                                 }                                            
 
-                                                if (column.DataPropertyName.ToLower().ToString().Contains("Visible".ToLower()))
+                                                if (column.DataPropertyName.ToLower().Contains("Visible".ToLower()))
                                                 {
                                                     continue;
                                                 }

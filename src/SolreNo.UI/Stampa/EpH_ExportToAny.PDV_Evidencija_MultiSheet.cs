@@ -195,10 +195,10 @@ namespace SolreNo.UI.Stampa
                                                         foreach (DataGridViewColumn column in tog.EpH_DGV.Columns)
                                                         {
                                                             if (!column.Visible) { continue; }
-                                                            if (column.DataPropertyName.ToLower().ToString().Contains("grouping".ToLower())) { continue; }
-                                                            if (column.DataPropertyName.ToLower().ToString().Contains("group".ToLower())) { continue; }
-                                                            if (column.DataPropertyName.ToLower().ToString().Contains("expand".ToLower())) { continue; }
-                                                            if (column.DataPropertyName.ToLower().ToString().Contains("Visible".ToLower())) { continue; }
+                                                            if (column.DataPropertyName.ToLower().Contains("grouping".ToLower())) { continue; }
+                                                            if (column.DataPropertyName.ToLower().Contains("group".ToLower())) { continue; }
+                                                            if (column.DataPropertyName.ToLower().Contains("expand".ToLower())) { continue; }
+                                                            if (column.DataPropertyName.ToLower().Contains("Visible".ToLower())) { continue; }
 
                                                             object oTotalVrednost = tog.EpH_DGV[column.Index, 0].FormattedValue.ToString();
                                                             if (column.ValueType == typeof(Int16))
@@ -709,10 +709,10 @@ namespace SolreNo.UI.Stampa
                                             foreach (DataGridViewColumn column in togLast.EpH_DGV.Columns)
                                             {
                                                 if (!column.Visible) { continue; }
-                                                if (column.DataPropertyName.ToLower().ToString().Contains("grouping".ToLower())) { continue; }
-                                                if (column.DataPropertyName.ToLower().ToString().Contains("group".ToLower())) { continue; }
-                                                if (column.DataPropertyName.ToLower().ToString().Contains("expand".ToLower())) { continue; }
-                                                if (column.DataPropertyName.ToLower().ToString().Contains("Visible".ToLower())) { continue; }
+                                                if (column.DataPropertyName.ToLower().Contains("grouping".ToLower())) { continue; }
+                                                if (column.DataPropertyName.ToLower().Contains("group".ToLower())) { continue; }
+                                                if (column.DataPropertyName.ToLower().Contains("expand".ToLower())) { continue; }
+                                                if (column.DataPropertyName.ToLower().Contains("Visible".ToLower())) { continue; }
 
                                                 object oTotalVrednost = togLast.EpH_DGV[column.Index, 0].FormattedValue.ToString();
                                                 if (column.ValueType == typeof(Int16))

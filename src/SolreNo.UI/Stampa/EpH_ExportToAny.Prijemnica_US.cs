@@ -630,19 +630,19 @@ namespace SolreNo.UI.Stampa
                                                 {
                                                     continue;
                                                 }
-                                                if (dgvc.DataPropertyName.ToLower().ToString().Contains("grouping".ToLower()))
+                                                if (dgvc.DataPropertyName.ToLower().Contains("grouping".ToLower()))
                                                 {
                                                     continue;
                                                 }
-                                                if (dgvc.DataPropertyName.ToLower().ToString().Contains("group".ToLower()))
+                                                if (dgvc.DataPropertyName.ToLower().Contains("group".ToLower()))
                                                 {
                                                     continue;
                                                 }
-                                                if (dgvc.DataPropertyName.ToLower().ToString().Contains("expand".ToLower()))
+                                                if (dgvc.DataPropertyName.ToLower().Contains("expand".ToLower()))
                                                 {
                                                     continue;
                                                 }
-                                                if (dgvc.DataPropertyName.ToLower().ToString().Contains("Visible".ToLower()))
+                                                if (dgvc.DataPropertyName.ToLower().Contains("Visible".ToLower()))
                                                 {
                                                     continue;
                                                 }

@@ -680,10 +680,10 @@ namespace SolreNo.UI.Stampa
                                             {
                                                 if (column.Visible == false) continue;
 
-                                                if (column.DataPropertyName.ToLower().ToString().Contains("grouping".ToLower())) continue;
-                                                if (column.DataPropertyName.ToLower().ToString().Contains("group".ToLower())) continue;
-                                                if (column.DataPropertyName.ToLower().ToString().Contains("expand".ToLower())) continue;
-                                                if (column.DataPropertyName.ToLower().ToString().Contains("Visible".ToLower())) continue;
+                                                if (column.DataPropertyName.ToLower().Contains("grouping".ToLower())) continue;
+                                                if (column.DataPropertyName.ToLower().Contains("group".ToLower())) continue;
+                                                if (column.DataPropertyName.ToLower().Contains("expand".ToLower())) continue;
+                                                if (column.DataPropertyName.ToLower().Contains("Visible".ToLower())) continue;
 
                                                     {
                                                     DGVcellFormattedValue = args.EpH_DGV[column.Index, 0].FormattedValue.ToString();
@@ -921,10 +921,10 @@ namespace SolreNo.UI.Stampa
                                 try
                                 {
                                     // 22.12.2022.                                    
-                                    I_POMOCNI_IndexListe = COLUMNS_DATA.OfType<EpH_DGV_Columns_Data>().ToList().Where(a => a.Column_ID <= columnIndex && a.CollapseExpandBox && !a.DataPropertyName.ToLower().ToString().Contains("grouping".ToLower())
-                                        && !a.DataPropertyName.ToLower().ToString().Contains("group".ToLower()) &&
-                                        !a.DataPropertyName.ToLower().ToString().Contains("expand".ToLower()) &&
-                                        !a.DataPropertyName.ToLower().ToString().Contains("visible".ToLower())).Count();
+                                    I_POMOCNI_IndexListe = COLUMNS_DATA.OfType<EpH_DGV_Columns_Data>().ToList().Where(a => a.Column_ID <= columnIndex && a.CollapseExpandBox && !a.DataPropertyName.ToLower().Contains("grouping".ToLower())
+                                        && !a.DataPropertyName.ToLower().Contains("group".ToLower()) &&
+                                        !a.DataPropertyName.ToLower().Contains("expand".ToLower()) &&
+                                        !a.DataPropertyName.ToLower().Contains("visible".ToLower())).Count();
                                 }
                                 catch { }
 

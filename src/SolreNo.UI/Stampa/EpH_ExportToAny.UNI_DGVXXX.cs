@@ -319,10 +319,10 @@ namespace SolreNo.UI.Stampa
                                             foreach (DataGridViewColumn column in EpH_INTI_EXPORT_TOTAL_EVENT_ARGS.EpH_DGV.Columns)
                                             {
                                                 if (column.Visible == false) { continue; }
-                                                if (column.DataPropertyName.ToLower().ToString().Contains("grouping".ToLower())) { continue; }
-                                                if (column.DataPropertyName.ToLower().ToString().Contains("group".ToLower())) { continue; }
-                                                if (column.DataPropertyName.ToLower().ToString().Contains("expand".ToLower())) { continue; }
-                                                if (column.DataPropertyName.ToLower().ToString().Contains("Visible".ToLower())) { continue; }
+                                                if (column.DataPropertyName.ToLower().Contains("grouping".ToLower())) { continue; }
+                                                if (column.DataPropertyName.ToLower().Contains("group".ToLower())) { continue; }
+                                                if (column.DataPropertyName.ToLower().Contains("expand".ToLower())) { continue; }
+                                                if (column.DataPropertyName.ToLower().Contains("Visible".ToLower())) { continue; }
                                                 cellValue = EpH_INTI_EXPORT_TOTAL_EVENT_ARGS.EpH_DGV[column.Index, 0].FormattedValue.ToString();
                                                 if (column.ValueType == typeof(Int16))
                                                 {

@@ -883,22 +883,22 @@ namespace SolreNo.UI.Stampa
                                                     continue;
                                                 }
 
-                                                if (dgvcEpicaExport.DataPropertyName.ToLower().ToString().Contains("grouping".ToLower()) == true)
+                                                if (dgvcEpicaExport.DataPropertyName.ToLower().Contains("grouping".ToLower()) == true)
                                                 {
                                                     continue;
                                                 }
 
-                                                if (dgvcEpicaExport.DataPropertyName.ToLower().ToString().Contains("group".ToLower()) == true)
+                                                if (dgvcEpicaExport.DataPropertyName.ToLower().Contains("group".ToLower()) == true)
                                                 {
                                                     continue;
                                                 }
 
-                                                if (dgvcEpicaExport.DataPropertyName.ToLower().ToString().Contains("expand".ToLower()) == true)
+                                                if (dgvcEpicaExport.DataPropertyName.ToLower().Contains("expand".ToLower()) == true)
                                                 {
                                                     continue;
                                                 }
 
-                                                if (dgvcEpicaExport.DataPropertyName.ToLower().ToString().Contains("Visible".ToLower()) == true)
+                                                if (dgvcEpicaExport.DataPropertyName.ToLower().Contains("Visible".ToLower()) == true)
                                                 {
                                                     continue;
                                                 }

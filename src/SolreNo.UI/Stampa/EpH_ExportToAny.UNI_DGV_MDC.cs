@@ -528,19 +528,19 @@ namespace SolreNo.UI.Stampa
                                             {
                                                 if (!column1.Visible)
                                                     continue;
-                                                if (column1.DataPropertyName.ToLower().ToString().Contains("grouping".ToLower()))
+                                                if (column1.DataPropertyName.ToLower().Contains("grouping".ToLower()))
                                                 {
                                                     continue;
                                                 }
-                                                if (column1.DataPropertyName.ToLower().ToString().Contains("group".ToLower()))
+                                                if (column1.DataPropertyName.ToLower().Contains("group".ToLower()))
                                                 {
                                                     continue;
                                                 }
-                                                if (column1.DataPropertyName.ToLower().ToString().Contains("expand".ToLower()))
+                                                if (column1.DataPropertyName.ToLower().Contains("expand".ToLower()))
                                                 {
                                                     continue;
                                                 }
-                                                if (column1.DataPropertyName.ToLower().ToString().Contains("Visible".ToLower()))
+                                                if (column1.DataPropertyName.ToLower().Contains("Visible".ToLower()))
                                                 {
                                                     continue;
                                                 }

@@ -567,22 +567,22 @@ namespace SolreNo.UI.Stampa
                                                         if (!exDGV_Column_EpH_PrikaziMe.Visible)
                                                             continue;
 
-                                                        if (exDGV_Column_EpH_PrikaziMe.DataPropertyName.ToLower().ToString().Contains("grouping".ToLower()))
+                                                        if (exDGV_Column_EpH_PrikaziMe.DataPropertyName.ToLower().Contains("grouping".ToLower()))
                                                         {
                                                             continue;
                                                         }
 
-                                                        if (exDGV_Column_EpH_PrikaziMe.DataPropertyName.ToLower().ToString().Contains("group".ToLower()))
+                                                        if (exDGV_Column_EpH_PrikaziMe.DataPropertyName.ToLower().Contains("group".ToLower()))
                                                         {
                                                             continue;
                                                         }
 
-                                                        if (exDGV_Column_EpH_PrikaziMe.DataPropertyName.ToLower().ToString().Contains("expand".ToLower()))
+                                                        if (exDGV_Column_EpH_PrikaziMe.DataPropertyName.ToLower().Contains("expand".ToLower()))
                                                         {
                                                             continue;
                                                         }
 
-                                                        if (exDGV_Column_EpH_PrikaziMe.DataPropertyName.ToLower().ToString().Contains("Visible".ToLower()))
+                                                        if (exDGV_Column_EpH_PrikaziMe.DataPropertyName.ToLower().Contains("Visible".ToLower()))
                                                         {
                                                             continue;
                                                         }

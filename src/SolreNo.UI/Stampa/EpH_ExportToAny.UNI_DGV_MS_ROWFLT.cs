@@ -635,19 +635,19 @@ namespace SolreNo.UI.Stampa
                                                         {
                                                             continue;
                                                         }
-                                                        if (_dgvc.DataPropertyName.ToLower().ToString().Contains("grouping".ToLower()))
+                                                        if (_dgvc.DataPropertyName.ToLower().Contains("grouping".ToLower()))
                                                         {
                                                             continue;
                                                         }
-                                                        if (_dgvc.DataPropertyName.ToLower().ToString().Contains("group".ToLower()))
+                                                        if (_dgvc.DataPropertyName.ToLower().Contains("group".ToLower()))
                                                         {
                                                             continue;
                                                         }
-                                                        if (_dgvc.DataPropertyName.ToLower().ToString().Contains("expand".ToLower()))
+                                                        if (_dgvc.DataPropertyName.ToLower().Contains("expand".ToLower()))
                                                         {
                                                             continue;
                                                         }
-                                                        if (_dgvc.DataPropertyName.ToLower().ToString().Contains("Visible".ToLower()))
+                                                        if (_dgvc.DataPropertyName.ToLower().Contains("Visible".ToLower()))
                                                         {
                                                             continue;
                                                         }

@@ -615,10 +615,10 @@ namespace SolreNo.UI.Stampa
                                                 {
                                                     DataGridViewColumn column = (DataGridViewColumn)generic_column;
                                                     if (!column.Visible) continue;
-                                                    if (column.DataPropertyName.ToLower().ToString().Contains("grouping".ToLower())) continue;
-                                                    if (column.DataPropertyName.ToLower().ToString().Contains("group".ToLower())) continue;
-                                                    if (column.DataPropertyName.ToLower().ToString().Contains("expand".ToLower())) continue;
-                                                    if (column.DataPropertyName.ToLower().ToString().Contains("Visible".ToLower())) continue;
+                                                    if (column.DataPropertyName.ToLower().Contains("grouping".ToLower())) continue;
+                                                    if (column.DataPropertyName.ToLower().Contains("group".ToLower())) continue;
+                                                    if (column.DataPropertyName.ToLower().Contains("expand".ToLower())) continue;
+                                                    if (column.DataPropertyName.ToLower().Contains("Visible".ToLower())) continue;
 
                                                     sum = EpH_InitExportTotalEventArgs.EpH_DGV[column.Index, 0].FormattedValue.ToString();
 

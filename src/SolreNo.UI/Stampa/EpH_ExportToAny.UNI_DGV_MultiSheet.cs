@@ -581,10 +581,10 @@ namespace SolreNo.UI.Stampa
                                                 foreach (DataGridViewColumn col in IETTA.EpH_DGV.Columns)
                                                 {
                                                     if (col.Visible == false) { continue; }
-                                                    if (col.DataPropertyName.ToLower().ToString().Contains("grouping".ToLower())) { continue; }
-                                                    if (col.DataPropertyName.ToLower().ToString().Contains("group".ToLower())) { continue; }
-                                                    if (col.DataPropertyName.ToLower().ToString().Contains("expand".ToLower())) { continue; }
-                                                    if (col.DataPropertyName.ToLower().ToString().Contains("Visible".ToLower())) { continue; }
+                                                    if (col.DataPropertyName.ToLower().Contains("grouping".ToLower())) { continue; }
+                                                    if (col.DataPropertyName.ToLower().Contains("group".ToLower())) { continue; }
+                                                    if (col.DataPropertyName.ToLower().Contains("expand".ToLower())) { continue; }
+                                                    if (col.DataPropertyName.ToLower().Contains("Visible".ToLower())) { continue; }
 
 
 

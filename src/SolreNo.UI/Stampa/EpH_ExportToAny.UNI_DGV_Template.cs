@@ -525,19 +525,19 @@ namespace SolreNo.UI.Stampa
                                                     continue;
                                                 }
 
-                                                if (col.DataPropertyName.ToLower().ToString().Contains("grouping".ToLower()))
+                                                if (col.DataPropertyName.ToLower().Contains("grouping".ToLower()))
                                                 {
                                                     continue;
                                                 }
-                                                if (col.DataPropertyName.ToLower().ToString().Contains("group".ToLower()))
+                                                if (col.DataPropertyName.ToLower().Contains("group".ToLower()))
                                                 {
                                                     continue;
                                                 }
-                                                if (col.DataPropertyName.ToLower().ToString().Contains("expand".ToLower()))
+                                                if (col.DataPropertyName.ToLower().Contains("expand".ToLower()))
                                                 {
                                                     continue;
                                                 }
-                                                if (col.DataPropertyName.ToLower().ToString().Contains("Visible".ToLower()))
+                                                if (col.DataPropertyName.ToLower().Contains("Visible".ToLower()))
                                                 {
                                                     continue;
                                                 }
