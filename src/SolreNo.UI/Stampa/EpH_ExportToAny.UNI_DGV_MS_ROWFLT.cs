@@ -834,7 +834,7 @@ namespace SolreNo.UI.Stampa
                                         }
                                         cr2 = new C1.C1Excel.XLCellRange(sStartPointTable + lastHeaderRowIndex, sStartPointTable + lastHeaderRowIndex, _data.Column_ID, _data.COLLAPSE_FROM_TO_LIST[_data.COLLAPSE_FROM_TO_LIST.Count - 1]);
                                         sheet.MergedCells.Add(cr2);
-                                        for (indx = (int)cr2.RowFrom; indx <= (int)cr2.RowTo; indx++)
+                                        for (indx = cr2.RowFrom; indx <= cr2.RowTo; indx++)
                                         {
                                             for (j = _data.Column_ID; j <= _data.COLLAPSE_FROM_TO_LIST[_data.COLLAPSE_FROM_TO_LIST.Count - 1]; j++)
                                             {
